@@ -46,7 +46,7 @@ namespace MivoLorUserControls
         {
             good_pipe_info = false;
             new_info = false;
-            if (Pipe.state.GetActiveGCodes(out active_g_codes) == MivoLor.CNCPipe.ReturnCode.PIPE_OK)
+            if (Pipe.state.GetActiveGCodes(out active_g_codes) == MivoLor.CNCPipe.ReturnCode.SUCCESS)
             {
                 good_pipe_info = true;
                 if (active_g_codes != previous_active_g_codes)

@@ -52,7 +52,7 @@ namespace MivoLorUserControls
             InitializeComponent();
             if (LicenseManager.UsageMode != LicenseUsageMode.Designtime)
             {
-                DroType = DroCoordinates.WORK_COORD;
+                DroType = DroCoordinates.DRO_LOCAL;
                 axesLoadBarArray = new[] { axis1_load, axis2_load, axis3_load, axis4_load, axis5_load, axis6_load, axis7_load, axis8_load };
                 axesNameArray = new[] { axis1_name, axis2_name, axis3_name, axis4_name, axis5_name, axis6_name, axis7_name, axis8_name };
                 axesValueArray = new[]
@@ -150,7 +150,7 @@ namespace MivoLorUserControls
             goodPipeInfo = false;
             newInfo = false;
 
-            if (Pipe.dro.GetDro(DroType, out droStrings) == MivoLor.CNCPipe.ReturnCode.PIPE_OK)
+            if (Pipe.dro.GetDro(DroType, out droStrings) == MivoLor.CNCPipe.ReturnCode.SUCCESS)
             {
                 goodInfoCorrect++;
                 if (droStrings != previousDroStrings)
@@ -160,7 +160,7 @@ namespace MivoLorUserControls
                 }
             }
             
-            if (Pipe.wcs.GetActiveWcs(out WcsNumber) == MivoLor.CNCPipe.ReturnCode.PIPE_OK)
+            if (Pipe.wcs.GetActiveWcs(out WcsNumber) == MivoLor.CNCPipe.ReturnCode.SUCCESS)
             {
                 goodInfoCorrect++;
                 if (WcsNumber != previousWcsNumber)
@@ -170,7 +170,7 @@ namespace MivoLorUserControls
                 }
             }
 
-            if (Pipe.state.GetUnitsOfMeasureDro(out units) == MivoLor.CNCPipe.ReturnCode.PIPE_OK)
+            if (Pipe.state.GetUnitsOfMeasureDro(out units) == MivoLor.CNCPipe.ReturnCode.SUCCESS)
             {
                 goodInfoCorrect++;
                 if (units != previousUnits)
@@ -191,7 +191,7 @@ namespace MivoLorUserControls
         {
             if (dataHolder.TryGetValue(0, out var localData))
                 for (var i = 0; i < 8; i++)
-                    if (droStrings.Count() >= i + 1)
+                    if (localData.Count() >= i + 1)
                     {
                         axesNameArray[i].Text = localData[i].Item1;
                         axesValueArray[i].Text = localData[i].Item2;
@@ -214,7 +214,7 @@ namespace MivoLorUserControls
             
             switch (DroType)
             {
-                case DroCoordinates.WORK_COORD:
+                case DroCoordinates.DRO_LOCAL:
                 {
                     if (int.Parse(droTitleStrings[1]) < 7)
                         droName.Text = $"{droTitleStrings[0]} #{droTitleStrings[1]} (G5{int.Parse(droTitleStrings[1]) + 3})";
@@ -223,13 +223,13 @@ namespace MivoLorUserControls
 
                     break;
                 }
-                case DroCoordinates.MACHINE_COORD:
+                case DroCoordinates.DRO_MACHINE:
                 {
                     droName.Text = machineDroTitle;
 
                     break;
                 }
-                case DroCoordinates.DIST_TO_GO:
+                case DroCoordinates.DRO_DISTANCE_TO_GO:
                 {
                     droName.Text = distToGoDroTitle;
                     droUnits.Text = string.Empty;
@@ -251,12 +251,12 @@ namespace MivoLorUserControls
         {
             switch (units)
             {
-                case UnitsOfMeasure.G20_Inches:
+                case UnitsOfMeasure.INCH_UNITS:
                 {
                     droUnits.Text = droUnitsTitleImperial;
                     break;
                 }
-                case UnitsOfMeasure.G21_Millimeters:
+                case UnitsOfMeasure.METRIC_UNITS:
                 {
                     droUnits.Text = droUnitsTitleMetric;
                     break;

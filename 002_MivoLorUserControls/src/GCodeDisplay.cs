@@ -55,7 +55,7 @@ namespace MivoLorUserControls
         {
             good_pipe_info = false;
             new_info = false;
-            if (Pipe.state.GetGCodeDisplay(out gCodeDisplayStrings) == MivoLor.CNCPipe.ReturnCode.PIPE_OK)
+            if (Pipe.state.GetGCodeDisplay(out gCodeDisplayStrings) == MivoLor.CNCPipe.ReturnCode.SUCCESS)
             {
                 good_pipe_info = true;
                 if (!gCodeDisplayStrings.SequenceEqual(previousGCodeDisplayStrings))

@@ -52,7 +52,7 @@ namespace MivoLorUserControls
             good_pipe_info = false;
             new_info = false;
 
-            if (Pipe.message_window.GetMessages(out messages) == CNCPipe.ReturnCode.Success)
+            if (Pipe.message_window.GetMessages(out messages) == CNCPipe.ReturnCode.SUCCESS)
             {
                 good_pipe_info = true;
 

@@ -79,7 +79,7 @@ namespace MivoLorUserControls
             good_pipe_info = false;
             new_info = false;
 
-            if (Pipe.state.GetJobNameCurrent(out job_name) == CNCPipe.ReturnCode.Success)
+            if (Pipe.state.GetJobNameCurrent(out job_name) == CNCPipe.ReturnCode.SUCCESS)
             {
                 successes += 1;
                 if (job_name != previous_job_name)
@@ -89,7 +89,7 @@ namespace MivoLorUserControls
                 }
             }
 
-            if (Pipe.tool.GetToolNumber(out tool_number) == CNCPipe.ReturnCode.Success)
+            if (Pipe.tool.GetToolNumber(out tool_number) == CNCPipe.ReturnCode.SUCCESS)
             {
                 successes += 1;
                 if(tool_number != previous_tool_number)
@@ -99,7 +99,7 @@ namespace MivoLorUserControls
                 }
             }
 
-            if (Pipe.tool.GetCurrentHeightOffsetNumber(out h_number) == CNCPipe.ReturnCode.Success)
+            if (Pipe.tool.GetCurrentHeightOffsetNumber(out h_number) == CNCPipe.ReturnCode.SUCCESS)
             {
                 successes += 1;
                 if(h_number != previous_h_number)
@@ -109,7 +109,7 @@ namespace MivoLorUserControls
                 }
             }
 
-            if (Pipe.state.GetFeedrate(out feedrate) == CNCPipe.ReturnCode.Success)
+            if (Pipe.state.GetFeedrate(out feedrate) == CNCPipe.ReturnCode.SUCCESS)
             {
                 successes += 1;
                 if(feedrate != previous_feedrate)
@@ -119,7 +119,7 @@ namespace MivoLorUserControls
                 }
             }
 
-            if (Pipe.state.GetFeedrateOverride(out feedrate_override) == CNCPipe.ReturnCode.Success)
+            if (Pipe.state.GetFeedrateOverride(out feedrate_override) == CNCPipe.ReturnCode.SUCCESS)
             {
                 successes += 1;
                 if(feedrate_override != previous_feedrate_override)
@@ -129,7 +129,7 @@ namespace MivoLorUserControls
                 }
             }
 
-            if (Pipe.parameter.GetMachineParameterValue(39, out feedrate_max) == CNCPipe.ReturnCode.Success)
+            if (Pipe.parameter.GetMachineParameterValue(39, out feedrate_max) == CNCPipe.ReturnCode.SUCCESS)
             {
                 successes += 1;
                 if (feedrate_max != previous_feedrate_max)
@@ -139,7 +139,7 @@ namespace MivoLorUserControls
                 }
             }
 
-            if (Pipe.state.GetSpindleSpeed(out spindle_speed) == CNCPipe.ReturnCode.Success)
+            if (Pipe.state.GetSpindleSpeed(out spindle_speed) == CNCPipe.ReturnCode.SUCCESS)
             {
                 successes += 1;
                 if(spindle_speed != previous_spindle_speed)
