@@ -97,6 +97,7 @@ namespace VirtualControlPanel
 
         public Options(double machine_type, bool isDebug)
         {
+            this.isDebug = isDebug;
             OptionCollection = new Dictionary<Option, VcpOption>();
 
             if (machine_type == 0) //mill
