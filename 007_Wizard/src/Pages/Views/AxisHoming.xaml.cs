@@ -384,8 +384,8 @@ namespace Wizard.Pages.Views
             data.Axis2.HomePriority = Convert.ToInt32(TextBoxAxis2HomeSequence.Text);
             data.Axis3.HomePriority = Convert.ToInt32(TextBoxAxis3HomeSequence.Text);
             data.Axis4.HomePriority = Convert.ToInt32(TextBoxAxis4HomeSequence.Text);
-            data.Axis5.HomePriority = Convert.ToInt32(TextBoxAxis3HomeSequence.Text);
-            data.Axis6.HomePriority = Convert.ToInt32(TextBoxAxis4HomeSequence.Text);
+            data.Axis5.HomePriority = Convert.ToInt32(TextBoxAxis5HomeSequence.Text);
+            data.Axis6.HomePriority = Convert.ToInt32(TextBoxAxis6HomeSequence.Text);
 
             // Cleared first and set only by the No Homing branch. That branch leaves
             // HomingFileType as it was, so the previous method stays in the settings.
