@@ -357,14 +357,13 @@ namespace Wizard
   }
 
   /// <summary>
-  /// Follows the wizard settings, which keep the custom mode.
+  /// Starts from the wizard settings; Vcp.Load sets it from the settings' custom modes.
   /// </summary>
   public class VCPConfig
   {
-    public bool CustomVCP
-    {
-      get { return MainWindow.wizardSettings.CustomVCP; }
-      set { MainWindow.wizardSettings.CustomVCP = value; }
-    }
+    /// <summary>
+    /// The panel is the user's own, so the save leaves it alone.
+    /// </summary>
+    public bool CustomVCP { get; set; } = MainWindow.wizardSettings.CustomVCP;
   }
 }
