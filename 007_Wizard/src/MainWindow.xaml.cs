@@ -119,26 +119,26 @@ namespace Wizard
       IsAcorn = false;
       HasProLicense = GeneralUtils.HasProLicense();
       HasUltimateLicense = GeneralUtils.HasUltimateLicense();
-      if (machineType == CNCPipe.Sys.MachineTypes.Acorn)
+      if (machineType == CNCPipe.Sys.MachineTypes.ACORN)
       {
         IsAcorn = true;
         // This replaces the board revision taken from the startup options with the value read from
         // the control.
         AcornBoardRevisionSetup();
       }
-      else if (machineType == CNCPipe.Sys.MachineTypes.AcornSix)
+      else if (machineType == CNCPipe.Sys.MachineTypes.ACORNSIX)
       {
         IsAcornSix = true;
         skin.system.GetPLCEXP1616NumberofDevices(out var devices);
         NumberOfPLCEXP1616Attached = devices;
       }
-      else if (machineType == CNCPipe.Sys.MachineTypes.Hickory)
+      else if (machineType == CNCPipe.Sys.MachineTypes.HICKORY)
       {
         IsHickory = true;
         skin.system.GetECAT1616NumberOfDevices(out var devices);
         NumberOfECAT1616Attached = devices;
       }
-      else if (machineType == CNCPipe.Sys.MachineTypes.Ultimate)
+      else if (machineType == CNCPipe.Sys.MachineTypes.OAK || machineType == CNCPipe.Sys.MachineTypes.ALLINONEDC)
       {
         IsServo = true;
       }
@@ -303,7 +303,7 @@ namespace Wizard
         {
           // test if the software is responsive
           double port;
-          if (skin.parameter.GetMachineParameterValue(1, out port) == CNCPipe.ReturnCode.RETURN_OK)
+          if (skin.parameter.GetMachineParameterValue(1, out port) == CNCPipe.ReturnCode.SUCCESS)
           {
             IsSkinningActive = true;
             var temp = GeneralUtils.HasProLicense();

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using Wizard.Core;
 using Wizard.Utility;
 using System.Windows.Media.Effects;
 using System.Diagnostics;
@@ -14,7 +13,6 @@ using System.Windows.Navigation;
 using TextBox = System.Windows.Controls.TextBox;
 using System.Drawing.Drawing2D;
 using System.Windows.Media;
-using Wizard.Jog;
 using Svg2Xaml;
 using System.Reflection;
 
