@@ -10,8 +10,7 @@ namespace Wizard.Resources.Strings
     // Start and connection
     public const string WizardHasTimedOut =
       "The wizard has timed out waiting for the CNC software to connect.\n\nKeep waiting? (No closes the wizard.)";
-    public const string CantConnect =
-      "The connection to the CNC software was lost while reading the board revision. The wizard will close.";
+    public const string CantConnect = "Could not read from the CNC software: the connection was lost.";
     public const string CantReconnect = "Could not read the board revision: the connection to the CNC software was lost.";
     public const string CantCreateClientLock = "Could not create or delete the client lock file.";
 
