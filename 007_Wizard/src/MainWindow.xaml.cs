@@ -21,6 +21,7 @@ using Wizard.Plc;
 using Wizard.Resources.Strings;
 using Wizard.Utility;
 using Wizard.Vcp;
+using VirtualControlPanel;
 using MessageBox = System.Windows.MessageBox;
 using Threading = System.Windows.Threading;
 
