@@ -1500,8 +1500,8 @@ namespace MivoLor
             }
             private ReturnCode GetIoState(int bitNumber, BitType bitType, out IOState io_state)
             {
-                if (bitNumber < 0 || bitNumber > 1312) { io_state = IOState.IO_INDEX_OUT_OF_RANGE; }
-                if (bitType == BitType.Memory && bitNumber > 1024) { io_state = IOState.IO_INDEX_OUT_OF_RANGE; }
+                if (bitNumber < 0 || bitNumber > 1312) { io_state = IOState.IO_INDEX_OUT_OF_RANGE; return ReturnCode.ERROR_INVALID_PLC_BIT_NUMBER; }
+                if (bitType == BitType.Memory && bitNumber > 1024) { io_state = IOState.IO_INDEX_OUT_OF_RANGE; return ReturnCode.ERROR_INVALID_PLC_BIT_NUMBER; }
 
                 string command = "PLC_GetIoState_" + bitNumber.ToString() + "_";
                 switch (bitType)
@@ -1581,7 +1581,7 @@ namespace MivoLor
             }
             private ReturnCode SetInputOrForceState(int inputBit, int state, bool isForce)
             {
-                if (inputBit < 0 || inputBit > 80) { return ReturnCode.ERROR_INVALID_PLC_BIT_NUMBER; }
+                if (inputBit < 1 || inputBit > 80) { return ReturnCode.ERROR_INVALID_PLC_BIT_NUMBER; }
                 inputBit--;
 
                 string command;
