@@ -64,9 +64,10 @@ namespace Control
         public void Start()
         {
             m_cancel = new CancellationTokenSource();
+            CancellationToken cancel = m_cancel.Token;
             foreach (string name in PipeNames)
             {
-                m_listeners.Add(Task.Run(() => Listen(name, m_cancel.Token)));
+                m_listeners.Add(Task.Run(() => Listen(name, cancel)));
             }
         }
 
