@@ -24,6 +24,8 @@ namespace Wizard
     /// </summary>
     public async Task Print(Data data)
     {
+      // The open page's edits go into data first, as the Save button does, so they are printed too.
+      MainWindow.NavigatorMain.SaveCurrentPage();
       var sections = await Task.Run(() => Collect(data ?? this.data));
 
       document = new FlowDocument { PagePadding = new Thickness(50), ColumnWidth = double.MaxValue };

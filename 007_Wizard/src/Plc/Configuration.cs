@@ -47,6 +47,8 @@ namespace Wizard.Plc
       var latest = Read(shippedFile);
       var controlHasFile = File.Exists(controlFile);
       var configuration = Read(controlHasFile ? controlFile : shippedFile);
+      // The wizard keeps the definitions sorted; an order of its own is no change to the control's file.
+      configuration.Items.Sort();
       configuration.written = controlHasFile ? configuration.ToXml() : null;
       configuration.latest = latest;
       configuration.date_old = ParseDate(configuration.DateText);
