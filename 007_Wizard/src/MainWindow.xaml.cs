@@ -22,6 +22,7 @@ using Wizard.Resources.Strings;
 using Wizard.Utility;
 using Wizard.Vcp;
 using VirtualControlPanel;
+using Date = System.DateTime;
 using MessageBox = System.Windows.MessageBox;
 using Threading = System.Windows.Threading;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
 using Wizard.Utility;
+using Date = System.DateTime;
 
 namespace Wizard.Plc
 {

@@ -1,13 +1,11 @@
-using System;
 using System.Windows;
-using System.Windows.Threading;
 using Wizard.Resources.Strings;
 
 namespace Wizard.Utility
 {
   /// <summary>
   /// Message boxes under the wizard's title. They are called from the UI thread, the connection
-  /// timeout timer and the save worker, so each box is shown on the UI thread.
+  /// timeout timer and the save worker.
   /// </summary>
   public static class MessageUtils
   {
@@ -39,21 +37,13 @@ namespace Wizard.Utility
       return Show(message, MessageBoxButton.OKCancel, MessageBoxImage.Warning);
     }
 
+    /// <summary>
+    /// MessageBox.Show without an owner window may be called from any thread, so the timer and the
+    /// save worker show their boxes directly, even while MainWindow's constructor holds the UI thread.
+    /// </summary>
     private static MessageBoxResult Show(string message, MessageBoxButton buttons, MessageBoxImage icon)
     {
-      Func<MessageBoxResult> show = () => MessageBox.Show(message, Messages.MessageboxTitle, buttons, icon);
-      var dispatcher = Application.Current?.Dispatcher;
-      if (dispatcher == null || dispatcher.CheckAccess())
-        return show();
-
-      // While MainWindow's constructor waits for the control, the UI thread takes no work, and the
-      // timeout prompt still has to appear. A box that has not started on the UI thread within half
-      // a second is taken back and shown on the calling thread instead.
-      var operation = dispatcher.BeginInvoke(show);
-      if (operation.Wait(TimeSpan.FromMilliseconds(500)) != DispatcherOperationStatus.Completed && operation.Abort())
-        return show();
-      operation.Wait();
-      return (MessageBoxResult)operation.Result;
+      return MessageBox.Show(message, Messages.MessageboxTitle, buttons, icon);
     }
   }
 }
