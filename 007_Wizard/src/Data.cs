@@ -221,6 +221,9 @@ namespace Wizard
             && skin.parameter.GetMachineParameterValue(SlaveAxisPairingParameter, out double pairing) == CNCPipe.ReturnCode.SUCCESS)
         {
           AxisHoming.SlaveAxisPairingValue = (int)pairing;
+          // The reverse of AxisHoming.Save's packing: axis 4's master in bits 0-1, axis 5's masters 1-3 in bits 4-5, master 4 in bit 6.
+          AxisHoming.FourthAxisPairedTo = (int)pairing & 3;
+          AxisHoming.FifthAxisPairedTo = ((int)pairing & 64) != 0 ? 4 : ((int)pairing >> 4) & 3;
         }
       }
       catch (Exception ex)
