@@ -88,8 +88,8 @@ namespace VirtualControlPanel
                 {
                     VcpButton button = new VcpButton();
                     button.contentGrid.Children.Add(text);
-                    button.ButtonMain.PreviewMouseLeftButtonDown += (s, e) => SkinEvent(button, 1);
-                    button.ButtonMain.PreviewMouseLeftButtonUp += (s, e) => SkinEvent(button, 0);
+                    button.ButtonMain.PreviewMouseLeftButtonDown += (s, e) => { SkinEvent(button, 1); Hold(button, true); };
+                    button.ButtonMain.PreviewMouseLeftButtonUp += (s, e) => { SkinEvent(button, 0); Hold(button, false); };
                     button.ButtonMain.Click += (s, e) => Press(button);
                     element = button;
                 }
@@ -113,6 +113,8 @@ namespace VirtualControlPanel
                         Set(element, attribute.Name, attribute.Value);
                 }
 
+                if (element is VcpButton skinButton)
+                    Looks(skinButton);
                 if (element is VcpButton vcpButton && (vcpButton.UsesInput || vcpButton.UsesMemory))
                     watchList.Add(new Plc.IOMBit { type = vcpButton.UsesInput ? Plc.BitType.Input : Plc.BitType.Memory, number = vcpButton.OutputNum, vcpButton = vcpButton });
                 if (element is VCPBorder vcpBorder)
@@ -153,35 +155,54 @@ namespace VirtualControlPanel
                 pipe.plc.SetSkinEventState(button.SkinEventNum, state);
         }
 
+        // The skin's own look comes back on leave and release; hover and press show the button's hover and pressed look
+        private void Looks(VcpButton button)
+        {
+            Brush own = button.ButtonBackground;
+            Action<Brush, double> look = (background, opacity) => { button.ButtonBackground = background; button.Opacity = opacity; };
+            button.ButtonMain.MouseEnter += (s, e) => look(button.HoverColor, button.HoverOpacity);
+            button.ButtonMain.MouseLeave += (s, e) => look(own, 1);
+            button.ButtonMain.PreviewMouseLeftButtonDown += (s, e) => look(button.PressedColor, button.PressedOpacity);
+            button.ButtonMain.PreviewMouseLeftButtonUp += (s, e) => look(own, 1);
+        }
+
         private void Press(VcpButton button)
         {
             if (button.IsRunMacro)
                 pipe.job.RunCommand(button.LineToRun, Environment.CurrentDirectory);
             if (button.IsAPPOpener)
                 Process.Start(button.AppName);
-            if (button.IsSwitch)
-            {
-                button.SwitchState = button.SwitchState != true;
-                bool on = button.SwitchState == true;
-                Plc.ForceState force = on ? Plc.ForceState.ForcedOn : Plc.ForceState.NotForced;
-                if (button.SwitchIsParam)
-                {
-                    pipe.parameter.GetMachineParameterValue(button.ParamNum, out double value);
-                    int bit = 1 << button.ParamValue;
-                    if (button.ParamUseBit)
-                        pipe.parameter.SetMachineParameter(button.ParamNum, on ? (int)value | bit : (int)value & ~bit);
-                    else
-                        pipe.parameter.SetMachineParameter(button.ParamNum, on ? button.ParamValue : 0);
-                }
-                if (button.SwitchIsPLCOutput)
-                    pipe.plc.SetIoForceState(button.SwitchTriggerNumber, Plc.BitType.Output, force);
-                if (button.SwitchIsPLCMemory)
-                    pipe.plc.SetIoForceState(button.SwitchTriggerNumber, Plc.BitType.Memory, force);
-                if (button.SwitchIsPLCInput)
-                    pipe.plc.SetInputForceState(button.SwitchTriggerNumber, force);
-                Groups(on ? button.SwitchOnAddGroups : button.SwitchOffAddGroups, on ? button.SwitchOnRemoveGroups : button.SwitchOffRemoveGroups);
-            }
+            if (button.IsSwitch && button.SwitchIsClick)
+                Switch(button, button.SwitchState != true);
             Groups(button.IndiscriminantAddGroups, button.IndiscriminantRemoveGroups);
+        }
+
+        // A switch that isn't a click switch is on while it is held
+        private void Hold(VcpButton button, bool held)
+        {
+            if (button.IsSwitch && !button.SwitchIsClick)
+                Switch(button, held);
+        }
+
+        private void Switch(VcpButton button, bool on)
+        {
+            button.SwitchState = on;
+            Plc.ForceState force = on ? Plc.ForceState.ForcedOn : Plc.ForceState.NotForced;
+            if (button.SwitchIsParam && pipe.parameter.GetMachineParameterValue(button.ParamNum, out double value) == CNCPipe.ReturnCode.SUCCESS)
+            {
+                int bit = 1 << button.ParamValue;
+                if (button.ParamUseBit)
+                    pipe.parameter.SetMachineParameter(button.ParamNum, on ? (int)value | bit : (int)value & ~bit);
+                else
+                    pipe.parameter.SetMachineParameter(button.ParamNum, on ? button.ParamValue : 0);
+            }
+            if (button.SwitchIsPLCOutput)
+                pipe.plc.SetIoForceState(button.SwitchTriggerNumber, Plc.BitType.Output, force);
+            if (button.SwitchIsPLCMemory)
+                pipe.plc.SetIoForceState(button.SwitchTriggerNumber, Plc.BitType.Memory, force);
+            if (button.SwitchIsPLCInput)
+                pipe.plc.SetInputForceState(button.SwitchTriggerNumber, force);
+            Groups(on ? button.SwitchOnAddGroups : button.SwitchOffAddGroups, on ? button.SwitchOnRemoveGroups : button.SwitchOffRemoveGroups);
         }
 
         // An added group is shown, a removed one hidden
