@@ -88,8 +88,6 @@ namespace VirtualControlPanel
                 {
                     VcpButton button = new VcpButton();
                     button.contentGrid.Children.Add(text);
-                    button.ButtonMain.PreviewMouseLeftButtonDown += (s, e) => { SkinEvent(button, 1); Hold(button, true); };
-                    button.ButtonMain.PreviewMouseLeftButtonUp += (s, e) => { SkinEvent(button, 0); Hold(button, false); };
                     button.ButtonMain.Click += (s, e) => Press(button);
                     element = button;
                 }
@@ -114,7 +112,7 @@ namespace VirtualControlPanel
                 }
 
                 if (element is VcpButton skinButton)
-                    Looks(skinButton);
+                    MouseEvents(skinButton);
                 if (element is VcpButton vcpButton && (vcpButton.UsesInput || vcpButton.UsesMemory))
                     watchList.Add(new Plc.IOMBit { type = vcpButton.UsesInput ? Plc.BitType.Input : Plc.BitType.Memory, number = vcpButton.OutputNum, vcpButton = vcpButton });
                 if (element is VCPBorder vcpBorder)
@@ -155,15 +153,16 @@ namespace VirtualControlPanel
                 pipe.plc.SetSkinEventState(button.SkinEventNum, state);
         }
 
-        // The skin's own look comes back on leave and release; hover and press show the button's hover and pressed look
-        private void Looks(VcpButton button)
+        // Press and release send the skin event and hold a held switch. Hover and press show the button's hover and
+        // pressed look; the skin's own look comes back on leave and release.
+        private void MouseEvents(VcpButton button)
         {
             Brush own = button.ButtonBackground;
             Action<Brush, double> look = (background, opacity) => { button.ButtonBackground = background; button.Opacity = opacity; };
             button.ButtonMain.MouseEnter += (s, e) => look(button.HoverColor, button.HoverOpacity);
             button.ButtonMain.MouseLeave += (s, e) => look(own, 1);
-            button.ButtonMain.PreviewMouseLeftButtonDown += (s, e) => look(button.PressedColor, button.PressedOpacity);
-            button.ButtonMain.PreviewMouseLeftButtonUp += (s, e) => look(own, 1);
+            button.ButtonMain.PreviewMouseLeftButtonDown += (s, e) => { SkinEvent(button, 1); Hold(button, true); look(button.PressedColor, button.PressedOpacity); };
+            button.ButtonMain.PreviewMouseLeftButtonUp += (s, e) => { SkinEvent(button, 0); Hold(button, false); look(own, 1); };
         }
 
         private void Press(VcpButton button)
