@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.IO.Pipes;
 using System.IO;
+using System.Globalization;
 using System.Net;
 
 namespace MivoLor
@@ -87,7 +88,7 @@ namespace MivoLor
             }
             public ReturnCode SetAccelTime(Axes axis, double time)
             {
-                string command = "AXS_SET_" + ((int)axis).ToString() + "_ACCEL-TIME_" + time.ToString();
+                string command = "AXS_SET_" + ((int)axis).ToString() + "_ACCEL-TIME_" + time.ToString(CultureInfo.InvariantCulture);
                 m_parent.SendAndReceive(command, out string response);
                 return FromString(response);
             }
@@ -109,7 +110,7 @@ namespace MivoLor
             }
             public ReturnCode SetDeadstartVelocity(Axes axis, double velocity)
             {
-                string command = "AXS_SET_" + ((int)axis).ToString() + "_DEADSTART_" + velocity.ToString();
+                string command = "AXS_SET_" + ((int)axis).ToString() + "_DEADSTART_" + velocity.ToString(CultureInfo.InvariantCulture);
                 m_parent.SendAndReceive(command, out string response);
                 return FromString(response);
             }
@@ -131,7 +132,7 @@ namespace MivoLor
             }
             public ReturnCode SetDeltaVMax(Axes axis, double delta_v_max)
             {
-                string command = "AXS_SET_" + ((int)axis).ToString() + "_DELTA-VMAX_" + delta_v_max.ToString();
+                string command = "AXS_SET_" + ((int)axis).ToString() + "_DELTA-VMAX_" + delta_v_max.ToString(CultureInfo.InvariantCulture);
                 m_parent.SendAndReceive(command, out string response);
                 return FromString(response);
             }
@@ -237,7 +238,7 @@ namespace MivoLor
             }
             public ReturnCode SetLashComp(Axes axis, double value)
             {
-                string command = "AXS_SET_" + ((int)axis).ToString() + "_LASH-COMP_" + value.ToString();
+                string command = "AXS_SET_" + ((int)axis).ToString() + "_LASH-COMP_" + value.ToString(CultureInfo.InvariantCulture);
                 m_parent.SendAndReceive(command, out string response);
                 return FromString(response);
             }
@@ -247,31 +248,31 @@ namespace MivoLor
                 switch (rate_type)
                 {
                     case Rate.MAX:
-                        command = "AXS_SET_" + ((int)axis).ToString() + "_MAX-RATE_" + rate.ToString("F4");
+                        command = "AXS_SET_" + ((int)axis).ToString() + "_MAX-RATE_" + rate.ToString("F4", CultureInfo.InvariantCulture);
                         break;
                     case Rate.SLOW_JOG:
-                        command = "AXS_SET_" + ((int)axis).ToString() + "_SLOW-JOG-RATE_" + rate.ToString("F4");
+                        command = "AXS_SET_" + ((int)axis).ToString() + "_SLOW-JOG-RATE_" + rate.ToString("F4", CultureInfo.InvariantCulture);
                         break;
                     case Rate.FAST_JOG:
-                        command = "AXS_SET_" + ((int)axis).ToString() + "_FAST-JOG-RATE_" + rate.ToString("F4");
+                        command = "AXS_SET_" + ((int)axis).ToString() + "_FAST-JOG-RATE_" + rate.ToString("F4", CultureInfo.InvariantCulture);
                         break;
                     case Rate.FAST_JOG_MINUS:
-                        command = "AXS_SET_" + ((int)axis).ToString() + "_N-FAST-JOG_" + rate.ToString("F4");
+                        command = "AXS_SET_" + ((int)axis).ToString() + "_N-FAST-JOG_" + rate.ToString("F4", CultureInfo.InvariantCulture);
                         break;
                     case Rate.FAST_JOG_PLUS:
-                        command = "AXS_SET_" + ((int)axis).ToString() + "_P-FAST-JOG_" + rate.ToString("F4");
+                        command = "AXS_SET_" + ((int)axis).ToString() + "_P-FAST-JOG_" + rate.ToString("F4", CultureInfo.InvariantCulture);
                         break;
                     case Rate.FAST_JOG_PLUS_PROBE:
-                        command = "AXS_SET_" + ((int)axis).ToString() + "_P-FAST-JOG-PROBE_" + rate.ToString("F4");
+                        command = "AXS_SET_" + ((int)axis).ToString() + "_P-FAST-JOG-PROBE_" + rate.ToString("F4", CultureInfo.InvariantCulture);
                         break;
                     case Rate.FAST_JOG_MINUS_PROBE:
-                        command = "AXS_SET_" + ((int)axis).ToString() + "_N-FAST-JOG-PROBE_" + rate.ToString("F4");
+                        command = "AXS_SET_" + ((int)axis).ToString() + "_N-FAST-JOG-PROBE_" + rate.ToString("F4", CultureInfo.InvariantCulture);
                         break;
                     case Rate.SLOW_JOG_PROBE:
-                        command = "AXS_SET_" + ((int)axis).ToString() + "_SLOW-JOG-PROBE_" + rate.ToString("F4");
+                        command = "AXS_SET_" + ((int)axis).ToString() + "_SLOW-JOG-PROBE_" + rate.ToString("F4", CultureInfo.InvariantCulture);
                         break;
                     case Rate.HOME_JOG:
-                        command = "AXS_SET_" + ((int)axis).ToString() + "_HOME-JOG_" + rate.ToString("F4");
+                        command = "AXS_SET_" + ((int)axis).ToString() + "_HOME-JOG_" + rate.ToString("F4", CultureInfo.InvariantCulture);
                         break;
                     default:
                         return ReturnCode.ERROR_UNKNOWN;
@@ -281,7 +282,7 @@ namespace MivoLor
             }
             public ReturnCode SetScrewPitch(Axes axis, double value)
             {
-                string command = "AXS_SET_" + ((int)axis).ToString() + "_SCREW-PITCH_" + value.ToString();
+                string command = "AXS_SET_" + ((int)axis).ToString() + "_SCREW-PITCH_" + value.ToString(CultureInfo.InvariantCulture);
                 m_parent.SendAndReceive(command, out string response);
                 return FromString(response);
             }
@@ -319,10 +320,10 @@ namespace MivoLor
                 switch (direction)
                 {
                     case Direction.PLUS:
-                        command = "AXS_SET_" + ((int)axis).ToString() + "_P-LIMIT-SWITCH_" + value.ToString();
+                        command = "AXS_SET_" + ((int)axis).ToString() + "_P-LIMIT-SWITCH_" + value.ToString(CultureInfo.InvariantCulture);
                         break;
                     case Direction.MINUS:
-                        command = "AXS_SET_" + ((int)axis).ToString() + "_N-LIMIT-SWITCH_" + value.ToString();
+                        command = "AXS_SET_" + ((int)axis).ToString() + "_N-LIMIT-SWITCH_" + value.ToString(CultureInfo.InvariantCulture);
                         break;
                     default:
                         return ReturnCode.ERROR_UNKNOWN;
@@ -364,10 +365,10 @@ namespace MivoLor
                 switch (direction)
                 {
                     case Direction.PLUS:
-                        command = "AXS_SET_" + ((int)axis).ToString() + "_P-HOME-LIM_" + value.ToString();
+                        command = "AXS_SET_" + ((int)axis).ToString() + "_P-HOME-LIM_" + value.ToString(CultureInfo.InvariantCulture);
                         break;
                     case Direction.MINUS:
-                        command = "AXS_SET_" + ((int)axis).ToString() + "_N-HOME-LIM_" + value.ToString();
+                        command = "AXS_SET_" + ((int)axis).ToString() + "_N-HOME-LIM_" + value.ToString(CultureInfo.InvariantCulture);
                         break;
                     default:
                         return ReturnCode.ERROR_UNKNOWN;
@@ -380,7 +381,7 @@ namespace MivoLor
                 string command = "AXS_GET_" + ((int)axis).ToString() + "_REVERSAL";
                 m_parent.SendAndReceive(command, out string response);
                 ReturnCode ret_code = FromString(response, out string value);
-                is_axis_reversed = Convert.ToDouble(value) == 1;
+                is_axis_reversed = ret_code == ReturnCode.SUCCESS && Convert.ToDouble(value, CultureInfo.InvariantCulture) == 1;
                 return ret_code;
             }
             public ReturnCode SetAxisReversal(Axes axis, bool is_axis_reversed)
@@ -408,7 +409,7 @@ namespace MivoLor
             }
             public ReturnCode SetCountsPerTurn(Axes axis, double value)
             {
-                string command = "AXS_SET_" + ((int)axis).ToString() + "_CPT_" + value.ToString();
+                string command = "AXS_SET_" + ((int)axis).ToString() + "_CPT_" + value.ToString(CultureInfo.InvariantCulture);
                 m_parent.SendAndReceive(command, out string response);
                 return FromString(response);
             }
@@ -446,10 +447,10 @@ namespace MivoLor
                 switch (direction)
                 {
                     case Direction.PLUS:
-                        command = "AXS_SET_" + ((int)axis).ToString() + "_P-TRAVEL-LIMITS_" + value.ToString();
+                        command = "AXS_SET_" + ((int)axis).ToString() + "_P-TRAVEL-LIMITS_" + value.ToString(CultureInfo.InvariantCulture);
                         break;
                     case Direction.MINUS:
-                        command = "AXS_SET_" + ((int)axis).ToString() + "_N-TRAVEL-LIMITS_" + value.ToString();
+                        command = "AXS_SET_" + ((int)axis).ToString() + "_N-TRAVEL-LIMITS_" + value.ToString(CultureInfo.InvariantCulture);
                         break;
                     default:
                         return ReturnCode.ERROR_UNKNOWN;
@@ -513,7 +514,7 @@ namespace MivoLor
             }
             public ReturnCode SetScalesCounts(Axes axis, double value)
             {
-                string command = "AXS_SET_" + ((int)axis).ToString() + "_SCALE-COUNTS_" + value.ToString();
+                string command = "AXS_SET_" + ((int)axis).ToString() + "_SCALE-COUNTS_" + value.ToString(CultureInfo.InvariantCulture);
                 m_parent.SendAndReceive(command, out string response);
                 return FromString(response);
             }
@@ -535,7 +536,7 @@ namespace MivoLor
             }
             public ReturnCode SetScalesVelocity(Axes axis, double value)
             {
-                string command = "AXS_SET_" + ((int)axis).ToString() + "_SCALE-VELOCITY_" + value.ToString();
+                string command = "AXS_SET_" + ((int)axis).ToString() + "_SCALE-VELOCITY_" + value.ToString(CultureInfo.InvariantCulture);
                 m_parent.SendAndReceive(command, out string response);
                 return FromString(response);
             }
@@ -618,13 +619,13 @@ namespace MivoLor
             }
             public ReturnCode SetAngle(double angle)
             {
-                string command = "CSR_SetAngle_" + angle.ToString("F4");
+                string command = "CSR_SetAngle_" + angle.ToString("F4", CultureInfo.InvariantCulture);
                 m_parent.SendAndReceive(command, out string response);
                 return FromString(response);
             }
             public ReturnCode SetAngle(int wcs, double angle)
             {
-                string command = "CSR_SetAngle_" + wcs.ToString() + "_" + angle.ToString("F4");
+                string command = "CSR_SetAngle_" + wcs.ToString() + "_" + angle.ToString("F4", CultureInfo.InvariantCulture);
                 m_parent.SendAndReceive(command, out string response);
                 return FromString(response);
             }
@@ -766,7 +767,7 @@ namespace MivoLor
                 else { str.Append("G02 "); }
 
                 // Set feedrate
-                str.Append("F" + feedrate.ToString("F2") + " ");
+                str.Append("F" + feedrate.ToString("F2", CultureInfo.InvariantCulture) + " ");
 
                 // Set plane
                 switch (plane)
@@ -806,11 +807,11 @@ namespace MivoLor
                 // Set final_position coordinate(s)
                 for (int i = 0; i < final_point.Count(); i++)
                 {
-                    str.Append(final_point[i].Item1.ToString() + final_point[i].Item2.ToString() + " ");
+                    str.Append(final_point[i].Item1.ToString() + final_point[i].Item2.ToString(CultureInfo.InvariantCulture) + " ");
                 }
 
                 // Set radius
-                str.Append("R" + radius.ToString("F2"));
+                str.Append("R" + radius.ToString("F2", CultureInfo.InvariantCulture));
 
                 m_lines.Add(str.ToString());
             }
@@ -822,7 +823,7 @@ namespace MivoLor
                 else { str.Append("G02 "); }
 
                 // Set feedrate
-                str.Append("F" + feedrate.ToString("F2") + " ");
+                str.Append("F" + feedrate.ToString("F2", CultureInfo.InvariantCulture) + " ");
 
                 // Set plane
                 switch (plane)
@@ -862,13 +863,13 @@ namespace MivoLor
                 // Set final_position coordinate(s)
                 for (int i = 0; i < final_point.Count(); i++)
                 {
-                    str.Append(final_point[i].Item1.ToString() + final_point[i].Item2.ToString() + " ");
+                    str.Append(final_point[i].Item1.ToString() + final_point[i].Item2.ToString(CultureInfo.InvariantCulture) + " ");
                 }
 
                 // Set Incremental vector
-                str.Append("I" + I.ToString("F2") + " ");
-                str.Append("J" + J.ToString("F2") + " ");
-                str.Append("K" + K.ToString("F2") + " ");
+                str.Append("I" + I.ToString("F2", CultureInfo.InvariantCulture) + " ");
+                str.Append("J" + J.ToString("F2", CultureInfo.InvariantCulture) + " ");
+                str.Append("K" + K.ToString("F2", CultureInfo.InvariantCulture) + " ");
 
                 m_lines.Add(str.ToString());
             }
@@ -889,11 +890,11 @@ namespace MivoLor
                 }
 
                 str.Append("G1 F"); // Linear G-Code
-                str.Append(feedrate.ToString("F1") + " ");
+                str.Append(feedrate.ToString("F1", CultureInfo.InvariantCulture) + " ");
 
                 for (int i = 0; i < end_pos.Count(); i++)
                 {
-                    str.Append(end_pos[i].Item1.ToString() + end_pos[i].Item2.ToString("F4") + " ");
+                    str.Append(end_pos[i].Item1.ToString() + end_pos[i].Item2.ToString("F4", CultureInfo.InvariantCulture) + " ");
                 }
                 m_lines.Add(str.ToString());
             }
@@ -917,7 +918,7 @@ namespace MivoLor
 
                 for (int i = 0; i < end_pos.Count(); i++)
                 {
-                    str.Append(end_pos[i].Item1.ToString() + end_pos[i].Item2.ToString() + " ");
+                    str.Append(end_pos[i].Item1.ToString() + end_pos[i].Item2.ToString(CultureInfo.InvariantCulture) + " ");
                 }
                 m_lines.Add(str.ToString());
             }
@@ -971,8 +972,8 @@ namespace MivoLor
                             break;
                         }
                 }
-                m_lines.Add("#34572 = " + distance.ToString("F4"));
-                m_lines.Add("#34573 = " + clearance.ToString("F4"));
+                m_lines.Add("#34572 = " + distance.ToString("F4", CultureInfo.InvariantCulture));
+                m_lines.Add("#34573 = " + clearance.ToString("F4", CultureInfo.InvariantCulture));
                 m_lines.Add("G65 \"/cncm/system/probe_cycles_select.cnc\""); // run probe cycle
             }
             public ReturnCode RunCommand(string command, string cnc12_working_directory, bool require_cycle_start = true)
@@ -1185,7 +1186,7 @@ namespace MivoLor
                     value = -1.0;
                     return ret_code;
                 }
-                value = Convert.ToDouble(output);
+                value = Convert.ToDouble(output, CultureInfo.InvariantCulture);
                 return ret_code;
             }
             public ReturnCode GetUserStringSystemVariable(int variable_number, out string value)
@@ -1228,7 +1229,7 @@ namespace MivoLor
                     value = -1.0;
                     return ret_code;
                 }
-                value = Convert.ToDouble(output);
+                value = Convert.ToDouble(output, CultureInfo.InvariantCulture);
                 return ret_code;
             }
             public ReturnCode GetSystemVariable(int variable_number, out string value)
@@ -1253,7 +1254,7 @@ namespace MivoLor
 
             public ReturnCode SetSystemVariable(int variable_number, double value)
             {
-                string command = "JOB_SetSystemVariable_" + variable_number.ToString() + "_" + value.ToString();
+                string command = "JOB_SetSystemVariable_" + variable_number.ToString() + "_" + value.ToString(CultureInfo.InvariantCulture);
                 if (variable_number < 1 || variable_number > 31999)
                 {
                     return ReturnCode.ERROR_OUT_OF_RANGE;
@@ -1335,7 +1336,7 @@ namespace MivoLor
             }
             public ReturnCode SetMachineParameter(int parameter_num, double value)
             {
-                string command = "PRMS_ParameterSet_" + parameter_num.ToString() + "_" + value.ToString("F4");
+                string command = "PRMS_ParameterSet_" + parameter_num.ToString() + "_" + value.ToString("F4", CultureInfo.InvariantCulture);
                 m_parent.SendAndReceive(command, out string response);
                 return FromString(response);
             }
@@ -1627,9 +1628,15 @@ namespace MivoLor
                     }
                 }
 
+                string response;
                 m_parent.m_mutex.WaitOne();
-                m_parent.m_system_pipe.Write(skinningPacket, 0, skinningPacket.Length);
-                string response = new StreamReader(m_parent.m_system_pipe).ReadLine();
+                try
+                {
+                    m_parent.m_system_pipe.Write(skinningPacket, 0, skinningPacket.Length);
+                    response = new StreamReader(m_parent.m_system_pipe).ReadLine();
+                }
+                catch (Exception)
+                { response = "PIPEISBROKEN"; }
                 m_parent.m_mutex.ReleaseMutex();
 
                 return response == "SUCCESS"; //Reply to skinning packet sent is normal but takes longer, don't use SendAndReceive
@@ -1739,7 +1746,7 @@ namespace MivoLor
             }
             public ReturnCode SetInputForceState(int inputBit, ForceState state)
             {
-                return SetInputOrForceState(inputBit, ((int)state != 0) ? 1 : 0, true);
+                return SetInputOrForceState(inputBit, (int)state, true);
             }
             public ReturnCode GetInputState(int bitNumber, out IOState input_state)
             {
@@ -1841,7 +1848,7 @@ namespace MivoLor
                 ReturnCode result_code = FromString(result);
                 if (result_code == ReturnCode.SUCCESS)
                 {
-                    value = float.Parse(result.Substring(8));
+                    value = float.Parse(result.Substring(8), CultureInfo.InvariantCulture);
                 }
                 return result_code;
             }
@@ -1856,7 +1863,7 @@ namespace MivoLor
                 ReturnCode result_code = FromString(result);
                 if (result_code == ReturnCode.SUCCESS)
                 {
-                    value = double.Parse(result.Substring(8));
+                    value = double.Parse(result.Substring(8), CultureInfo.InvariantCulture);
                 }
                 return result_code;
             }
@@ -2203,8 +2210,7 @@ namespace MivoLor
                 if (System.IO.File.Exists("C:\\cncm\\loadcommand.txt")) { return true; }
                 string command = "STATE_CheckIfJobIsRunning";
                 m_parent.SendAndReceive(command, out string response);
-                _ = FromString(response, out string value);
-                return Convert.ToBoolean(Convert.ToInt32(value));
+                return FromString(response, out string value) == ReturnCode.SUCCESS && Convert.ToBoolean(Convert.ToInt32(value));
             }
             public ReturnCode GetCurrentStackLevelZeroLineInfo(out int line_number, out int program_number)
             {
@@ -2452,7 +2458,7 @@ namespace MivoLor
                 machine_pos = new double[pos_temp.Count()];
                 for (int i = 0; i < machine_pos.Count(); i++)
                 {
-                    machine_pos[i] = Convert.ToDouble(pos_temp[i]);
+                    machine_pos[i] = Convert.ToDouble(pos_temp[i], CultureInfo.InvariantCulture);
                 }
                 return ret_code;
             }
@@ -2484,7 +2490,7 @@ namespace MivoLor
                 local_pos = new double[pos_temp.Count()];
                 for (int i = 0; i < local_pos.Count(); i++)
                 {
-                    local_pos[i] = Convert.ToDouble(pos_temp[i]);
+                    local_pos[i] = Convert.ToDouble(pos_temp[i], CultureInfo.InvariantCulture);
                 }
                 return ret_code;
             }
@@ -2529,12 +2535,12 @@ namespace MivoLor
                 {
                     case Value.MAX:
                         {
-                            command = "STATE_SetHighRangeSpindleSpeedMax_" + value.ToString();
+                            command = "STATE_SetHighRangeSpindleSpeedMax_" + value.ToString(CultureInfo.InvariantCulture);
                             break;
                         }
                     case Value.MIN:
                         {
-                            command = "STATE_SetHighRangeSpindleSpeedMin_" + value.ToString();
+                            command = "STATE_SetHighRangeSpindleSpeedMin_" + value.ToString(CultureInfo.InvariantCulture);
                             break;
                         }
                     default:
@@ -2553,6 +2559,7 @@ namespace MivoLor
                 if (ret_code != ReturnCode.SUCCESS)
                 {
                     homing_type = HomingType.UNKNOWN;
+                    return ret_code;
                 }
                 switch (value)
                 {
@@ -2630,7 +2637,7 @@ namespace MivoLor
             }
             public ReturnCode SetPlasmaInterruptPoint(double interrupt_x, double interrupt_y)
             {
-                string command = "STATE_SetPlasmaInterruptPoint_" + interrupt_x.ToString() + "_" + interrupt_y.ToString();
+                string command = "STATE_SetPlasmaInterruptPoint_" + interrupt_x.ToString(CultureInfo.InvariantCulture) + "_" + interrupt_y.ToString(CultureInfo.InvariantCulture);
                 m_parent.SendAndReceive(command, out string response);
                 return FromString(response);
             }
@@ -2928,7 +2935,7 @@ namespace MivoLor
                 string command = "SYS_GET_PLCEXP1616NumberofDevices";
                 m_parent.SendAndReceive(command, out string response);
                 ReturnCode ret_code = FromString(response, out string value);
-                if (response.Contains("FAILED"))
+                if (ret_code != ReturnCode.SUCCESS || response.Contains("FAILED"))
                 {
                     number_of_devices = 0;
                     return ret_code;
@@ -2941,7 +2948,7 @@ namespace MivoLor
                 string command = "SYS_GET_ECAT1616NumberOfDevices";
                 m_parent.SendAndReceive(command, out string response);
                 ReturnCode ret_code = FromString(response, out string value);
-                if (response.Contains("FAILED"))
+                if (ret_code != ReturnCode.SUCCESS || response.Contains("FAILED"))
                 {
                     number_of_devices = 0;
                     return ret_code;
@@ -2962,7 +2969,7 @@ namespace MivoLor
                 string command = "SYS_GET_IsENCEXP12Connected";
                 m_parent.SendAndReceiveRaw(command, out string response);
                 ReturnCode ret_code = FromString(response, out string value);
-                encexp12Connected = Convert.ToBoolean(value);
+                encexp12Connected = ret_code == ReturnCode.SUCCESS && Convert.ToBoolean(value);
                 return ret_code;
             }
             private List<Ether1616Device> GetEth1616DevicesFromString(string value)
@@ -3134,9 +3141,9 @@ namespace MivoLor
                     singleTool.number = Convert.ToInt32(toolinfo[0]);
                     singleTool.bin = Convert.ToInt32(toolinfo[1]);
                     singleTool.h_number = Convert.ToInt32(toolinfo[2]);
-                    singleTool.height_offset = Convert.ToDouble(toolinfo[3]);
+                    singleTool.height_offset = Convert.ToDouble(toolinfo[3], CultureInfo.InvariantCulture);
                     singleTool.d_number = Convert.ToInt32(toolinfo[4]);
-                    singleTool.diameter_offset = Convert.ToDouble(toolinfo[5]);
+                    singleTool.diameter_offset = Convert.ToDouble(toolinfo[5], CultureInfo.InvariantCulture);
                     if (Convert.ToInt32(toolinfo[6]) == 7)
                     {
                         singleTool.coolant = Coolant.MIST;
@@ -3468,8 +3475,8 @@ namespace MivoLor
                             description = desc
                         };
                     }
-                    command = command + "_" + toolLibrary[i].number + "_" + toolLibrary[i].bin + "_" + toolLibrary[i].coolant + "_" + toolLibrary[i].diameter_offset +
-                        "_" + toolLibrary[i].height_offset + "_" + toolLibrary[i].h_number + "_" + toolLibrary[i].d_number + "_" + toolLibrary[i].spindle_direction +
+                    command = command + "_" + toolLibrary[i].number + "_" + toolLibrary[i].bin + "_" + toolLibrary[i].coolant + "_" + toolLibrary[i].diameter_offset.ToString(CultureInfo.InvariantCulture) +
+                        "_" + toolLibrary[i].height_offset.ToString(CultureInfo.InvariantCulture) + "_" + toolLibrary[i].h_number + "_" + toolLibrary[i].d_number + "_" + toolLibrary[i].spindle_direction +
                         "_" + toolLibrary[i].spindle_speed + "_" + (string.IsNullOrEmpty(toolLibrary[i].description) ? "NODESCRIPTION" : toolLibrary[i].description.Replace('_', ' '));
                     if (i != 0 && i % 10 == 0)
                     {
@@ -3508,13 +3515,13 @@ namespace MivoLor
             }
             public ReturnCode SetToolHeightOffsetAmout(int T, double value)
             {
-                string command = "TOOL_SetToolHeightOffsetAmount_" + T.ToString() + "_" + value.ToString();
+                string command = "TOOL_SetToolHeightOffsetAmount_" + T.ToString() + "_" + value.ToString(CultureInfo.InvariantCulture);
                 m_parent.SendAndReceive(command, out string response);
                 return FromString(response);
             }
             public ReturnCode SetToolDiameterOffsetAmout(int T, double value)
             {
-                string command = "TOOL_SetToolDiameterOffsetAmount_" + T.ToString() + "_" + value.ToString();
+                string command = "TOOL_SetToolDiameterOffsetAmount_" + T.ToString() + "_" + value.ToString(CultureInfo.InvariantCulture);
                 m_parent.SendAndReceive(command, out string response);
                 return FromString(response);
             }
@@ -3604,7 +3611,7 @@ namespace MivoLor
             }
             public ReturnCode SetWearAdjustment(int T, ToolWearAdjustmentType type, double value)
             {
-                string command = "TOOL_SetWearAdjustment_" + T.ToString() + "_" + ((type == ToolWearAdjustmentType.TOOL_WEAR_ADJUSTMENT_X) ? "X" : "Z") + "_" + value.ToString("F4");
+                string command = "TOOL_SetWearAdjustment_" + T.ToString() + "_" + ((type == ToolWearAdjustmentType.TOOL_WEAR_ADJUSTMENT_X) ? "X" : "Z") + "_" + value.ToString("F4", CultureInfo.InvariantCulture);
                 m_parent.SendAndReceive(command, out string response);
                 return FromString(response);
             }
@@ -3735,7 +3742,7 @@ namespace MivoLor
             }
             public ReturnCode SetWorkpieceReference(int ret, int axis, double point)
             {
-                string command = "WCS_WcsSetReference_" + ret.ToString() + "_" + axis.ToString() + "_" + point.ToString();
+                string command = "WCS_WcsSetReference_" + ret.ToString() + "_" + axis.ToString() + "_" + point.ToString(CultureInfo.InvariantCulture);
                 m_parent.SendAndReceive(command, out string response);
                 return FromString(response);
             }
@@ -3775,7 +3782,7 @@ namespace MivoLor
                 {
                     return ReturnCode.ERROR_INVALID_AXIS;
                 }
-                string command = "WCS_WcsSetLocation_" + axis.ToString() + "_" + location.ToString();
+                string command = "WCS_WcsSetLocation_" + axis.ToString() + "_" + location.ToString(CultureInfo.InvariantCulture);
                 m_parent.SendAndReceiveRaw(command, out string response);
                 return FromString(response);
             }
@@ -3789,7 +3796,7 @@ namespace MivoLor
                 {
                     return ReturnCode.ERROR_INVALID_ARGUMENT;
                 }
-                string command = "WCS_WcsSetLocation_" + wcs.ToString() + "_" + axis.ToString() + "_" + location.ToString();
+                string command = "WCS_WcsSetLocation_" + wcs.ToString() + "_" + axis.ToString() + "_" + location.ToString(CultureInfo.InvariantCulture);
                 m_parent.SendAndReceiveRaw(command, out string response);
                 return FromString(response);
             }

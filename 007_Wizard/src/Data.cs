@@ -228,7 +228,6 @@ namespace Wizard
       }
       catch (Exception ex)
       {
-        // GetAxisReversal throws on an empty answer from a broken pipe.
         MainWindow.mainWindow.AddMessageToStartupErrorQueue(Messages.CantConnect);
         new WizardException(Messages.CantConnect, ex);
       }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -99,10 +100,41 @@ namespace MivoLor.Tests
                 Assert.Equal(RC.ERROR_PIPE_IS_BROKEN, pipe.tool.GetToolNumber(out int tool));
                 Assert.Equal(-999, tool);
                 Assert.Equal(RC.ERROR_PIPE_IS_BROKEN, pipe.job.GetPartCount(out int parts));
+                Assert.Equal(RC.ERROR_PIPE_IS_BROKEN, pipe.axis.GetAxisReversal(CNCPipe.Axes.AXIS_1, out bool reversed));
+                Assert.False(reversed);
+                Assert.Equal(RC.ERROR_PIPE_IS_BROKEN, pipe.system.IsENCEXP12Connected(out bool connected));
+                Assert.False(connected);
+                Assert.Equal(RC.ERROR_PIPE_IS_BROKEN, pipe.system.GetPLCEXP1616NumberofDevices(out int devices));
+                Assert.Equal(0, devices);
+                Assert.Equal(RC.ERROR_PIPE_IS_BROKEN, pipe.state.GetMachineHomeAtPowerUp(out CNCPipe.State.HomingType homing));
+                Assert.Equal(CNCPipe.State.HomingType.UNKNOWN, homing);
+                Assert.Equal(RC.ERROR_PLC_SEND_SKINNING_DATA, pipe.plc.SetSkinningDataWord(1, 5));
             }
             finally
             {
                 m_control.Start();
+            }
+        }
+
+        [Fact]
+        public void NumbersAreSentAndReadWithAPointUnderAnyLocale()
+        {
+            CNCPipe pipe = m_control.Connect();
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(RC.SUCCESS, pipe.axis.SetAccelTime(CNCPipe.Axes.AXIS_3, 0.25));
+                Assert.Equal(RC.SUCCESS, pipe.axis.GetAccelTime(CNCPipe.Axes.AXIS_3, out double accel));
+                Assert.Equal(0.25, accel);
+                Assert.Equal(RC.SUCCESS, pipe.plc.GetFloatWordValue(1, out float word));
+                Assert.Equal(1.5f, word);
+                Assert.Equal(RC.SUCCESS, pipe.tool.GetToolLibrary(out List<CNCPipe.Tool.Info> library));
+                Assert.Equal(-1.25, library[0].height_offset);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 

@@ -138,7 +138,18 @@ namespace MivoLor.Tests
             Assert.False(plc.GetOutputState(3));
             Assert.True(plc.GetMemoryState(7));
             Assert.Equal(RC.SUCCESS, plc.SetIoForceState(10, CNCPipe.Plc.BitType.Output, CNCPipe.Plc.ForceState.ForcedOn));
-            Assert.Equal(RC.SUCCESS, plc.SetInputForceState(4, CNCPipe.Plc.ForceState.ForcedOff));
+            TextWriter console = Console.Out;
+            StringWriter printed = new StringWriter();
+            Console.SetOut(printed);
+            try
+            {
+                Assert.Equal(RC.SUCCESS, plc.SetInputForceState(4, CNCPipe.Plc.ForceState.ForcedOff));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("PLC_SetInputForceState_3_2_", printed.ToString());
             Assert.Equal(RC.SUCCESS, plc.SetInputInversionState(4, CNCPipe.Plc.InversionState.Inverted));
         }
 
