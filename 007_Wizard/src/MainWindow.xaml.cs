@@ -557,7 +557,7 @@ namespace Wizard
       {
         if (state)
         {
-          File.Create(Files.ClientLock);
+          File.Create(Files.ClientLock).Dispose();
         }
         else
         {
@@ -762,7 +762,9 @@ namespace Wizard
     }
 
     /// <summary>
-    /// Runs on the worker thread; only a NullReferenceException from the data save is caught here.
+    /// Runs on the worker thread; only a NullReferenceException from the data save is caught here,
+    /// and it marks the save as failed. Any other exception ends the worker and reaches
+    /// SavingBackgroundWork_RunWorkerCompleted as e.Error.
     /// Progress goes 94, 97, 100 through homing, VCP and settings.
     /// </summary>
     private void SavingBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
@@ -773,7 +775,7 @@ namespace Wizard
       }
       catch (NullReferenceException nulllreferenceException)
       {
-        MessageUtils.ShowErrorMessage(Messages.SaveFailed);
+        mainWindow.SavingFailed = true;
         new WizardException(Messages.FailedtoSave, nulllreferenceException);
       }
 
@@ -799,10 +801,15 @@ namespace Wizard
 
     private void SavingBackgroundWork_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
     {
-      if (plc.Configuration != null)
+      if (e.Error != null)
+      {
+        mainWindow.SavingFailed = true;
+        new WizardException(Messages.FailedtoSave, e.Error);
+      }
+      if (plc.Configuration != null && !mainWindow.SavingFailed)
       {
         // A changed or forced logic program is written only after the control has been told to
-        // exit.
+        // exit, and only when the rest of the save succeeded.
         if (plc.Configuration.HasChanged() || wizardSettings.ForcePlcWrite)
         {
           if (!wizardSettings.CustomPLC)

@@ -236,21 +236,20 @@ namespace Wizard.Pages.Views
             if (MainWindow.mainWindow.IsAcorn)
             {
 
-                // LoadAcorn6 hides axis 5 pairing on IsAcorn, so here any nonzero packed value
-                // means axis 4 is a slave.
-                isFourthAxisEnabled = (data.AxisHoming.SlaveAxisPairingValue == 0) ? true : false;
+                // LoadAcorn6 hides axis 5 pairing on IsAcorn, but Save still packs a loaded axis 5
+                // pairing, so only axis 4's bits 0–1 tell whether axis 4 is a slave.
+                isFourthAxisEnabled = ((data.AxisHoming.SlaveAxisPairingValue & 3) == 0) ? true : false;
             }
             else
             {
-                // Decodes the value Save packs. 1–3 means only axis 4 bits are set, so axis 4 is a
-                // slave. Above 4 means an axis 5 bit is set and axis 4 counts as free. Examples: 2
-                // gives false and 32 gives true. A value of 0 or exactly 4 passes neither test and
-                // leaves isFourthAxisEnabled as it was, which is false on a new page.
-                if (data.AxisHoming.SlaveAxisPairingValue > 0 && data.AxisHoming.SlaveAxisPairingValue < 4)
+                // Decodes the value Save packs. Axis 4's master is in bits 0–1, so axis 4 is a
+                // slave exactly when one of them is set, whatever the axis 5 bits hold. Examples:
+                // 2 and 35 give false; 0, 32 and 64 give true.
+                if ((data.AxisHoming.SlaveAxisPairingValue & 3) != 0)
                 {
                     isFourthAxisEnabled = false;
                 }
-                else if (data.AxisHoming.SlaveAxisPairingValue > 4)
+                else
                 {
                     isFourthAxisEnabled = true;
                 }
@@ -367,7 +366,7 @@ namespace Wizard.Pages.Views
 
         /// <summary>
         /// Writes the control state back into data and MainWindow.wizardSettings. It always returns
-        /// true; bad number text throws instead.
+        /// true; a number box whose text is not a number is saved as 0.
         /// </summary>
         public bool Save()
         {
@@ -378,8 +377,13 @@ namespace Wizard.Pages.Views
             data.Axis5.HomingDirection = (Direction)ComboBoxAxis5HomeDirection.SelectedIndex;
             data.Axis6.HomingDirection = (Direction)ComboBoxAxis6HomeDirection.SelectedIndex;
 
-            // Convert.ToInt32 throws FormatException for empty or non-numeric text, and nothing in
-            // Save catches it.
+            // Text that is not a number, an emptied box included, becomes 0 first, as
+            // ValidateTextBoxInput does for the alignment box when it loses focus, so the
+            // conversions below do not throw part way through Save.
+            foreach (TextBox box in new[] { TextBoxAxis1HomeSequence, TextBoxAxis2HomeSequence, TextBoxAxis3HomeSequence, TextBoxAxis4HomeSequence, TextBoxAxis5HomeSequence, TextBoxAxis6HomeSequence, TextBoxSlaveAxisAlignment })
+            {
+                ValidateTextBoxInput(box, null);
+            }
             data.Axis1.HomePriority = Convert.ToInt32(TextBoxAxis1HomeSequence.Text);
             data.Axis2.HomePriority = Convert.ToInt32(TextBoxAxis2HomeSequence.Text);
             data.Axis3.HomePriority = Convert.ToInt32(TextBoxAxis3HomeSequence.Text);
@@ -1797,6 +1801,7 @@ namespace Wizard.Pages.Views
                 else
                 {
                     SetTextBoxesForInput("", pairedAxisHomeDirectionOtherAxis, AxesPairingType.NoSlave);
+                    MainWindow.data.AxisHoming.SlaveInput = pairedAxisHomeDirectionOtherAxis;
                 }
 
                 // The relay output is filled whenever AutoSquareRelay is defined, whatever the

@@ -65,9 +65,12 @@ namespace Wizard.Pages.Views
 
             // The resource name must match the embedded resource's default namespace, folder and
             // file name exactly.
-            DrawingImage questionIcon = SvgReader.Load(Assembly.GetExecutingAssembly().
-                GetManifestResourceStream("Wizard.Resources.Images.more_info_question_mark.svg"));
-            moreInfoIcon.Source = questionIcon;
+            using (var questionStream = Assembly.GetExecutingAssembly().
+                GetManifestResourceStream("Wizard.Resources.Images.more_info_question_mark.svg"))
+            {
+                DrawingImage questionIcon = SvgReader.Load(questionStream);
+                moreInfoIcon.Source = questionIcon;
+            }
 
             Load(data);
         }
@@ -144,7 +147,7 @@ namespace Wizard.Pages.Views
             ComboBoxSubToolTouchDev.IsChecked = this.data.ToolTouchOff.SubtractTTDeviceHeight;
             ComboBoxTouchProbeDevZRef.IsChecked = this.data.ToolTouchOff.UseProbeDeviceForZRef;
             // Hidden rows are still filled here because Save parses every text box whatever its
-            // visibility. A hidden box left with unparseable text would make Save throw.
+            // visibility. A hidden box left with unparseable text would be saved as 0.
             TextBoxTTSafetyClearance.Text = this.data.ToolTouchOff.TTSafetyClearance.ToString();
             TextBoxLatheXStylusSize.Text = this.data.ToolTouchOff.XStylusSize.ToString();
             TextBoxLatheZStylusSize.Text = this.data.ToolTouchOff.ZStylusSize.ToString();
@@ -159,7 +162,7 @@ namespace Wizard.Pages.Views
             ComboBoxProbeProtection.IsChecked = this.data.Probing.ProbeProtection;
 
             // The type rules run after the PLC rules, so they decide the final enabled and checked
-            // state of ComboBoxInputType.
+            // state of ComboBoxInputType; a box the PLC rules disabled stays disabled.
             HandleToolTouchOffPlcInput(data);
             HandleToolTouchOffType();
 
@@ -194,8 +197,13 @@ namespace Wizard.Pages.Views
             data.ToolTouchOff.UseProbeDeviceForZRef = ComboBoxTouchProbeDevZRef.IsChecked.Value;
 
             // double.Parse uses the current culture, the same culture ToString used in Load, so
-            // "1,5" round-trips on a comma-decimal system. Empty or non-numeric text throws
-            // FormatException. Save never returns false.
+            // "1,5" round-trips on a comma-decimal system. Empty or non-numeric text is first set to
+            // 0, as the LostFocus check of XInput, YInput and ZInput does, so no parse throws part
+            // way through Save. Save never returns false.
+            foreach (TextBox box in new[] { TextBoxTTSafetyClearance, TextBoxLatheXStylusSize, TextBoxLatheZStylusSize, TextBoxTouchOffHeight, XInput, YInput, ZInput })
+            {
+                Wizard.Utility.Validation.Number.IsTextBoxTextDouble(box, null);
+            }
             data.ToolTouchOff.TTSafetyClearance = double.Parse(TextBoxTTSafetyClearance.Text);
             data.ToolTouchOff.XStylusSize = double.Parse(TextBoxLatheXStylusSize.Text);
             data.ToolTouchOff.ZStylusSize = double.Parse(TextBoxLatheZStylusSize.Text);
@@ -262,9 +270,9 @@ namespace Wizard.Pages.Views
         }
 
         /// <summary>
-        /// Index 0 ("Mechanical") leaves the polarity to the user. Every other type forces normally
-        /// open. The check for index 4 ("TT-4") must come second because it overrides that to
-        /// normally closed.
+        /// Index 0 ("Mechanical") leaves the polarity to the user, unless the input is shared with
+        /// the probe, whose polarity Save copies. Every other type forces normally open. The check
+        /// for index 4 ("TT-4") must come second because it overrides that to normally closed.
         /// </summary>
         private void HandleToolTouchOffType()
         {
@@ -275,7 +283,8 @@ namespace Wizard.Pages.Views
             }
             else
             {
-                ComboBoxInputType.IsEnabled = true;
+                ComboBoxInputType.IsEnabled = MainWindow.data.Plc.Definitions.IsSelected(DefinitionTypes.TTTripped) ||
+                    !MainWindow.data.Plc.Definitions.IsSelected(DefinitionTypes.ProbeTripped);
             }
 
             if (ComboBoxToolTouchOffType.SelectedIndex == 4)
