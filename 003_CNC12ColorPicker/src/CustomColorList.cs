@@ -141,13 +141,15 @@ namespace CNC12ColorPicker
 
 		public CustomColorList()
 		{
-			Colors = defaultColors = CreateDefaults();
+			Colors = CreateDefaults();
+			defaultColors = CreateDefaults();
 		}
 
 		public CustomColorList(string displayName)
 		{
 			DisplayName = displayName;
-			Colors = defaultColors = CreateDefaults();
+			Colors = CreateDefaults();
+			defaultColors = CreateDefaults();
 		}
 
 		private List<CustomColor> CreateDefaults()
@@ -286,7 +288,8 @@ namespace CNC12ColorPicker
 
 		public CustomColor GetDefaultAt(ColorIndex index)
 		{
-			return defaultColors[(int)index];
+			CustomColor color = defaultColors[(int)index];
+			return new CustomColor { Name = color.Name, Color = color.Color, HexCode = color.HexCode, XmlElementName = color.XmlElementName, IndexNumber = color.IndexNumber };
 		}
 
 		public string GetXMLElementNameAt(int index)
