@@ -153,7 +153,7 @@ namespace MivoLorUserControls
             if (Pipe.dro.GetDro(DroType, out droStrings) == MivoLor.CNCPipe.ReturnCode.SUCCESS)
             {
                 goodInfoCorrect++;
-                if (droStrings != previousDroStrings)
+                if (previousDroStrings == null || !droStrings.SequenceEqual(previousDroStrings))
                 {
                     newInfo = true;
                     previousDroStrings = (Tuple<string, string, string>[])droStrings.Clone();
@@ -275,7 +275,8 @@ namespace MivoLorUserControls
         {
             SetActiveAxes();
             SetDroTitle();
-            SetDroUnits();
+            if (DroType != DroCoordinates.DRO_DISTANCE_TO_GO)
+                SetDroUnits();
         }
     }
 }

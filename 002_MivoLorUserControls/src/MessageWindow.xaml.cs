@@ -59,7 +59,6 @@ namespace MivoLorUserControls
                 if (!messages.SequenceEqual(previous_messages))
                 {
                     new_info = true;
-                    previous_messages = (string[])messages.Clone();
                 }
             }
         }
@@ -80,23 +79,30 @@ namespace MivoLorUserControls
             }
             else
             {
-                //Put the newest message into the existing listboxMessages
-                while (listboxMessages.Items.Count == 11)
+                //Put each message that arrived since the last poll into the existing listboxMessages, oldest first
+                int newCount = 0;
+                while (newCount < messages.Length && !messages.Take(messages.Length - newCount).SequenceEqual(previous_messages.Skip(previous_messages.Length - messages.Length + newCount)))
+                    newCount++;
+
+                for (int i = messages.Length - newCount; i < messages.Length; i++)
                 {
-                    listboxMessages.Items.Remove(listboxMessages.Items[0]);
+                    while (listboxMessages.Items.Count == 11)
+                    {
+                        listboxMessages.Items.Remove(listboxMessages.Items[0]);
+                    }
+
+                    TextBlock messageBlock = new TextBlock
+                    {
+                        Text = messages[i]
+                    };
+                    listboxMessages.Items.Insert(listboxMessages.Items.Count, messageBlock);
+                    listboxMessages.ScrollIntoView(messageBlock);
+
+                    SetMessageBackgroundColor(messageBlock);
                 }
-
-                TextBlock messageBlock = new TextBlock
-                {
-                    Text = messages[messages.Length - 1]
-                };
-                listboxMessages.Items.Insert(listboxMessages.Items.Count, messageBlock);
-                listboxMessages.ScrollIntoView(messageBlock);
-
-                SetMessageBackgroundColor(messageBlock);
             }
 
-            Array.Copy(messages, previous_messages, 0);
+            previous_messages = (string[])messages.Clone();
         }
 
         private void SetMessageBackgroundColor(TextBlock message)
