@@ -261,6 +261,7 @@ namespace VirtualControlPanel
                 else
                 {
                     MessageBox.Show("An option in \\resources\\vcp\\options.xml .");
+                    vcpOptions = DefaultOptions();
                 }
             }
 
