@@ -216,8 +216,8 @@ namespace MivoLorUserControls
             {
                 case DroCoordinates.DRO_LOCAL:
                 {
-                    if (int.Parse(droTitleStrings[1]) < 7)
-                        droName.Text = $"{droTitleStrings[0]} #{droTitleStrings[1]} (G5{int.Parse(droTitleStrings[1]) + 3})";
+                    if (int.TryParse(droTitleStrings[1], out var wcs) && wcs < 7)
+                        droName.Text = $"{droTitleStrings[0]} #{droTitleStrings[1]} (G5{wcs + 3})";
                     else
                         droName.Text = $"{droTitleStrings[0]} #{droTitleStrings[1]}";
 
