@@ -288,8 +288,7 @@ namespace CNC12ColorPicker
 
 		public CustomColor GetDefaultAt(ColorIndex index)
 		{
-			CustomColor color = defaultColors[(int)index];
-			return new CustomColor { Name = color.Name, Color = color.Color, HexCode = color.HexCode, XmlElementName = color.XmlElementName, IndexNumber = color.IndexNumber };
+			return CreateDefaults()[(int)index];
 		}
 
 		public string GetXMLElementNameAt(int index)
