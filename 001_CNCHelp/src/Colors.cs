@@ -27,21 +27,21 @@ namespace CNCHelp
 
         private void LoadColors()
         {
-            string paramaterFilePath;
+            string parameterFilePath;
             string colorFilePath;
             if (isLathe)
             {
-                paramaterFilePath = @"C:\cnct\cnct.prm.xml";
+                parameterFilePath = @"C:\cnct\cnct.prm.xml";
                 colorFilePath = @"C:\cnct\ColorPicker.txt";
             }
             else
             {
-                paramaterFilePath = @"C:\cncm\cncm.prm.xml";
+                parameterFilePath = @"C:\cncm\cncm.prm.xml";
                 colorFilePath = @"C:\cncm\ColorPicker.txt";
             }
 
             var paramFile = new XmlDocument();
-            paramFile.Load(paramaterFilePath);
+            paramFile.Load(parameterFilePath);
             bool onSevenInchMonitor = false;
             // Only the first value node with index 7 counts; if its text does not parse, the fixed
             // defaults below are used.
