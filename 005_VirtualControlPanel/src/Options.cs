@@ -271,7 +271,7 @@ namespace VirtualControlPanel
         private List<VcpOption> DefaultOptions()
         {
             List<VcpOption> vcpOptions = new List<VcpOption>();
-            VcpOption option = new VcpOption();
+            VcpOption option;
 
             option = new VcpOption();
             option.Name = Option.Skin;
