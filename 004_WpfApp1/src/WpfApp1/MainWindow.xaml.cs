@@ -278,10 +278,10 @@ public partial class MainWindow : Window
         // truncates it. Only the first line survives as a header; loading skips it because it is
         // not the record marker.
         var lines = File.ReadAllLines(probe_cycles_history_file_path);
-        var str_value = lines.Length > 0 ? lines[0] : "";
+        var header = lines.Length > 0 ? lines[0] : "";
 
         var file = new StreamWriter(probe_cycles_history_file_path);
-        file.WriteLine(str_value);
+        file.WriteLine(header);
         file.WriteLine();
 
         // Only entries still in the list are written, so rows removed with Delete are dropped from
