@@ -34,7 +34,7 @@ namespace MivoLorUserControls
 
         private Brush droTitleColor;
         private Tuple<string, string, string>[] droStrings;
-        private Thread getPipeInfo;
+        private Thread pipeInfoThread;
         private Tuple<string, string, string>[] previousDroStrings;
 
         private DroCoordinates previousDroType;
@@ -42,7 +42,7 @@ namespace MivoLorUserControls
         private WCS previousWcsNumber;
         private WCS WcsNumber;
         private UnitsOfMeasure units;
-        private DispatcherTimer updateUI;
+        private DispatcherTimer updateUITimer;
 
         /// <summary>
         /// The constructor for the DRO Display.
@@ -57,11 +57,11 @@ namespace MivoLorUserControls
                 axesNameArray = new[] { axis1_name, axis2_name, axis3_name, axis4_name, axis5_name, axis6_name, axis7_name, axis8_name };
                 axesValueArray = new[]
                 { axis1_value, axis2_value, axis3_value, axis4_value, axis5_value, axis6_value, axis7_value, axis8_value };
-                getPipeInfo = new Thread(GetPipeInfo) { IsBackground = true };
-                updateUI = new DispatcherTimer { Interval = new TimeSpan(0, 0, 0, 0, 16) };
-                updateUI.Tick += UpdateUI;
-                getPipeInfo.Start();
-                updateUI.Start();
+                pipeInfoThread = new Thread(GetPipeInfo) { IsBackground = true };
+                updateUITimer = new DispatcherTimer { Interval = new TimeSpan(0, 0, 0, 0, 16) };
+                updateUITimer.Tick += UpdateUI;
+                pipeInfoThread.Start();
+                updateUITimer.Start();
             }
         }
 
@@ -82,7 +82,7 @@ namespace MivoLorUserControls
         public DroCoordinates DroType { get; set; }
 
         /// <summary>
-        /// The color of the load bar border.
+        /// The color of the load bar background.
         /// </summary>
         public Brush LoadBarBackgroundColor
         {
@@ -146,13 +146,13 @@ namespace MivoLorUserControls
 
         private void PipeInfo(out bool goodPipeInfo, out bool newInfo)
         {
-            var goodInfoCorrect = 0;
+            var successes = 0;
             goodPipeInfo = false;
             newInfo = false;
 
             if (Pipe.dro.GetDro(DroType, out droStrings) == MivoLor.CNCPipe.ReturnCode.SUCCESS)
             {
-                goodInfoCorrect++;
+                successes++;
                 if (previousDroStrings == null || !droStrings.SequenceEqual(previousDroStrings))
                 {
                     newInfo = true;
@@ -162,7 +162,7 @@ namespace MivoLorUserControls
             
             if (Pipe.wcs.GetActiveWcs(out WcsNumber) == MivoLor.CNCPipe.ReturnCode.SUCCESS)
             {
-                goodInfoCorrect++;
+                successes++;
                 if (WcsNumber != previousWcsNumber)
                 {
                     newInfo = true;
@@ -172,7 +172,7 @@ namespace MivoLorUserControls
 
             if (Pipe.state.GetUnitsOfMeasureDro(out units) == MivoLor.CNCPipe.ReturnCode.SUCCESS)
             {
-                goodInfoCorrect++;
+                successes++;
                 if (units != previousUnits)
                 {
                     newInfo = true;
@@ -180,7 +180,7 @@ namespace MivoLorUserControls
                 }
             }
 
-            if (goodInfoCorrect == 3)
+            if (successes == 3)
             {
                 goodPipeInfo = true;
                 dataHolder[0] = droStrings;

@@ -25,7 +25,7 @@ namespace MivoLorUserControls
         private string[] messages;
         private string[] previous_messages;
         private SolidColorBrush redBrush;
-        private Thread status_window_thread;
+        private Thread message_window_thread;
 
         private bool isFirstTimeInit = true;
 
@@ -39,11 +39,11 @@ namespace MivoLorUserControls
 
             if (LicenseManager.UsageMode != LicenseUsageMode.Designtime)
             {
-                status_window_thread = new Thread(UpdateMessageWindow)
+                message_window_thread = new Thread(UpdateMessageWindow)
                 {
                     IsBackground = true
                 };
-                status_window_thread.Start();
+                message_window_thread.Start();
             }
         }
 

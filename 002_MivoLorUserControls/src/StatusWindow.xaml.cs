@@ -37,7 +37,7 @@ namespace MivoLorUserControls
 
             if (LicenseManager.UsageMode != LicenseUsageMode.Designtime)
             {
-                status_window_thread = new Thread(UpdateMessageWindow)
+                status_window_thread = new Thread(UpdateStatusWindow)
                 {
                     IsBackground = true
                 };
@@ -45,7 +45,7 @@ namespace MivoLorUserControls
             }
         }
 
-        private void UpdateMessageWindow(object sender)
+        private void UpdateStatusWindow(object sender)
         {
             while (true)
             {
