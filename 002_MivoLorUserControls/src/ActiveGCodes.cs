@@ -97,7 +97,7 @@ namespace MivoLorUserControls
         {
             while (true)
             {
-                if (!(Pipe == null))
+                if (Pipe != null)
                     if (Pipe.IsConstructed())
                     {
                         PipeInfo(out var goodPipeInfo, out var newInfo);

@@ -68,12 +68,12 @@ namespace MivoLorUserControls
 
         private void SetGCodeDisplay()
         {
-            if (gCodeDisplayStrings[gCodeDisplayStrings.Length - 1].ToString() !=
+            if (gCodeDisplayStrings[gCodeDisplayStrings.Length - 1] !=
                 gCodesTextBlockArray[gCodesTextBlockArray.Length - 1].Text)
             {
                 BorderActiveLine.Visibility = Visibility.Visible;
                 for (var i = 0; i < gCodeDisplayStrings.Length; i++)
-                    gCodesTextBlockArray[i].Text = gCodeDisplayStrings[i].ToString();
+                    gCodesTextBlockArray[i].Text = gCodeDisplayStrings[i];
             }
         }
 
@@ -85,7 +85,7 @@ namespace MivoLorUserControls
         {
             while (true)
             {
-                if (!(Pipe == null))
+                if (Pipe != null)
                     if (Pipe.IsConstructed())
                     {
                         PipeInfo(out var goodPipeInfo, out var newInfo);
