@@ -386,7 +386,7 @@ namespace MivoLor
             }
             public ReturnCode SetAxisReversal(Axes axis, bool is_axis_reversed)
             {
-                string value = (is_axis_reversed == true) ? "1" : "0";
+                string value = is_axis_reversed ? "1" : "0";
                 string command = "AXS_SET_" + ((int)axis).ToString() + "_REVERSAL_" + value;
                 m_parent.SendAndReceive(command, out string response);
                 return FromString(response);
@@ -677,7 +677,7 @@ namespace MivoLor
                         }
                     default:
                         {
-                            dro_strings = (new Tuple<string, string, string>[0]).ToArray();
+                            dro_strings = new Tuple<string, string, string>[0];
                             return ReturnCode.ERROR_UNKNOWN;
                         }
                 }
@@ -685,7 +685,7 @@ namespace MivoLor
                 ReturnCode ret_code = FromString(response);
                 if (ret_code != ReturnCode.SUCCESS)
                 {
-                    dro_strings = (new List<Tuple<string, string, string>>()).ToArray();
+                    dro_strings = new Tuple<string, string, string>[0];
                     return ret_code;
                 }
                 string[] dro_info = response.Split('_');
@@ -1157,10 +1157,10 @@ namespace MivoLor
                         }
                 }
             }
-            private void LoadJob(string m_path)
+            private void LoadJob(string path)
             {
                 StreamWriter sw = new StreamWriter(".\\loadjob.txt");
-                sw.WriteLine(m_path);
+                sw.WriteLine(path);
                 sw.Close();
             }
 
@@ -1643,15 +1643,13 @@ namespace MivoLor
             }
             public ReturnCode SetSkinningDataWord(int index, int value, bool sendImmediately = true)
             {
-                bool willSetChangedFlag = true;
-
-                if (index < 1 || index > 12) { return ReturnCode.ERROR_INVALID_SKINNING_DATA_WORD_INDEX; }
+                if (index < 1 || index > skinningData.W.Length) { return ReturnCode.ERROR_INVALID_SKINNING_DATA_WORD_INDEX; }
                 bool doSend = sendImmediately || skinningData.dataChanged;
                 index--;
                 if (skinningData.W[index] != value)
                 {
                     skinningData.W[index] = value;
-                    skinningData.dataChanged |= willSetChangedFlag;
+                    skinningData.dataChanged = true;
                 }
                 if (doSend)
                 {
@@ -1665,7 +1663,7 @@ namespace MivoLor
             }
             public ReturnCode GetSkinningDataWord(int index, out int skinning_data_word)
             {
-                if (index < 1 || index > 12)
+                if (index < 1 || index > skinningData.W.Length)
                 {
                     skinning_data_word = 0;
                     return ReturnCode.ERROR_INVALID_SKINNING_DATA_WORD_INDEX;
@@ -1676,15 +1674,13 @@ namespace MivoLor
             }
             public ReturnCode SetSkinningDataFloatWord(int index, float value, bool sendImmediately = true)
             {
-                bool setChangedFlag = true;
-
                 if (index < 1 || index > skinningData.FW.Length) { return ReturnCode.ERROR_INVALID_SKINNING_DATA_WORD_INDEX; }
                 bool doSend = sendImmediately || skinningData.dataChanged;
                 index--;
                 if (skinningData.FW[index] != value)
                 {
                     skinningData.FW[index] = value;
-                    skinningData.dataChanged |= setChangedFlag;
+                    skinningData.dataChanged = true;
                 }
                 if (doSend)
                 {
@@ -1709,15 +1705,13 @@ namespace MivoLor
             }
             public ReturnCode SetSkinningDataDoubleFloatWord(int index, double value, bool sendImmediately = true)
             {
-                bool setChangedFlag = true;
-
                 if (index < 1 || index > skinningData.DFW.Length) { return ReturnCode.ERROR_INVALID_SKINNING_DATA_WORD_INDEX; }
                 bool doSend = sendImmediately || skinningData.dataChanged;
                 index--;
                 if (skinningData.DFW[index] != value)
                 {
                     skinningData.DFW[index] = value;
-                    skinningData.dataChanged |= setChangedFlag;
+                    skinningData.dataChanged = true;
                 }
                 if (doSend)
                 {
@@ -1878,8 +1872,7 @@ namespace MivoLor
                 state = IOState.IO_STATE_UNKNOWN;
                 string command = "PLC_GetPcSystemVariableBit_";
 
-                int temp = (int)bit;
-                command += temp.ToString();
+                command += ((int)bit).ToString();
 
                 m_parent.SendAndReceive(command, out string response);
                 ReturnCode ret_code = FromString(response);
@@ -1894,8 +1887,7 @@ namespace MivoLor
                 state = IOState.IO_STATE_UNKNOWN;
                 string command = "PLC_GetPlcSystemVariableBit_";
 
-                int temp = (int)bit;
-                command += temp.ToString();
+                command += ((int)bit).ToString();
 
                 m_parent.SendAndReceive(command, out string response);
                 ReturnCode ret_code = FromString(response);
@@ -1977,9 +1969,9 @@ namespace MivoLor
                 }
                 else
                 {
-                    string temp = response.Split(new char[] { '_' }, 2)[1];
-                    width = Convert.ToInt16(temp.Split('_')[0]);
-                    height = Convert.ToInt16(temp.Split('_')[1]);
+                    string size = response.Split(new char[] { '_' }, 2)[1];
+                    width = Convert.ToInt16(size.Split('_')[0]);
+                    height = Convert.ToInt16(size.Split('_')[1]);
                 }
                 return ret_code;
             }
@@ -2094,8 +2086,7 @@ namespace MivoLor
                 }
                 else
                 {
-                    string value = response.Split(new char[] { '_' }, 2)[1];
-                    job_name = value;
+                    job_name = response.Split(new char[] { '_' }, 2)[1];
                 }
                 return ret_code;
             }
@@ -2178,8 +2169,8 @@ namespace MivoLor
                 {
                     try
                     {
-                        string ret = response.Split(new char[] { '_' }, 2)[1];
-                        g_code_display = ret.Split('_');
+                        string value = response.Split(new char[] { '_' }, 2)[1];
+                        g_code_display = value.Split('_');
                     }
                     catch (Exception)
                     {
@@ -2200,8 +2191,7 @@ namespace MivoLor
                 }
                 else
                 {
-                    string value = response.Split(new char[] { '_' }, 2)[1];
-                    job_name = value;
+                    job_name = response.Split(new char[] { '_' }, 2)[1];
                 }
                 return ret_code;
             }
@@ -2686,7 +2676,7 @@ namespace MivoLor
                 {
                     for (int i = 0; i < value.Length; ++i)
                     {
-                        onlineBits[i] = (value[i] == '1') ? true : false;
+                        onlineBits[i] = value[i] == '1';
                     }
                 }
                 return ret_code;
@@ -3134,8 +3124,7 @@ namespace MivoLor
                     return ReturnCode.ERROR_UNKNOWN;
                 }
                 Tools.RemoveAt(0);
-                int cnt = Tools.Count;
-                for (int i = 0; i < cnt; i++)
+                for (int i = 0; i < Tools.Count; i++)
                 {
                     System.Collections.Generic.List<string> toolinfo = Tools[i].Split('_').ToList();
                     singleTool.number = Convert.ToInt32(toolinfo[0]);
@@ -3676,8 +3665,7 @@ namespace MivoLor
                     wcs_number = WCS.WCS_UNKNOWN;
                     return ret_code;
                 }
-                int temp = Convert.ToInt16(value);
-                wcs_number = (WCS)(temp - 1);
+                wcs_number = (WCS)(Convert.ToInt16(value) - 1);
                 return ret_code;
             }
             public ReturnCode GetWorkpieceOrigin(int axis, out double origin)
