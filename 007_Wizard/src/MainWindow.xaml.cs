@@ -22,9 +22,7 @@ using Wizard.Resources.Strings;
 using Wizard.Utility;
 using Wizard.Vcp;
 using VirtualControlPanel;
-using Date = System.DateTime;
 using MessageBox = System.Windows.MessageBox;
-using Threading = System.Windows.Threading;
 
 namespace Wizard
 {
@@ -56,7 +54,7 @@ namespace Wizard
     internal static Settings wizardSettings;
     private string cncSoftwareName;
 
-    private Process cncSofware;
+    private Process cncSoftware;
     private Homing.Manager home;
 
     private Thread skinningConnection;
@@ -267,8 +265,8 @@ namespace Wizard
       MatchPositionToCNCSoftware();
       int width, height;
       skin.state.GetScreenSize(out width, out height);
-      Width = Convert.ToDouble(width);
-      Height = Convert.ToDouble(height);
+      Width = width;
+      Height = height;
     }
 
     /// <summary>
@@ -304,8 +302,8 @@ namespace Wizard
         try
         {
           // test if the software is responsive
-          double port;
-          if (skin.parameter.GetMachineParameterValue(1, out port) == CNCPipe.ReturnCode.SUCCESS)
+          double value;
+          if (skin.parameter.GetMachineParameterValue(1, out value) == CNCPipe.ReturnCode.SUCCESS)
           {
             IsSkinningActive = true;
             var temp = GeneralUtils.HasProLicense();
@@ -478,7 +476,7 @@ namespace Wizard
         //this triggers when we lose connection to the CNC control while changing board revs
         MessageBox.Show(Messages.CantConnect, Messages.MessageboxTitle);
         new WizardException(Messages.CantReconnect, ex);
-        cncSofware.Close();
+        cncSoftware.Close();
         System.Environment.Exit(0);
       }
     }
@@ -590,7 +588,7 @@ namespace Wizard
         Name = PageText.SkinningConnect
       };
       skinningConnection.Start();
-      cncSofware = GeneralUtils.LaunchSoftware(rootPath, cncSoftwareName);
+      cncSoftware = GeneralUtils.LaunchSoftware(rootPath, cncSoftwareName);
 
       timeout.Start();
 
@@ -604,7 +602,7 @@ namespace Wizard
 
     private void CollaspeClick(object sender, MouseButtonEventArgs e)
     {
-      int action = 0;
+      int groupIndex = 0;
 
       var selected = ((Label)sender).Name;
 
@@ -612,28 +610,28 @@ namespace Wizard
       {
         case "primarysystemLabel":
           // These indices must match the order of naviGrids built in the constructor.
-          action = 0;
+          groupIndex = 0;
           break;
         case "axisLabel":
-          action = 1;
+          groupIndex = 1;
           break;
         case "spindleLabel":
-          action = 2;
+          groupIndex = 2;
           break;
         case "LabelTouchTitle":
-          action = 3;
+          groupIndex = 3;
           break;
         case "controlLabel":
-          action = 4;
+          groupIndex = 4;
           break;
         case "db25Label":
-          action = 5;
+          groupIndex = 5;
           break;
         case "atcLabel":
-          action = 6;
+          groupIndex = 6;
           break;
         case "preferencesLabel":
-          action = 7;
+          groupIndex = 7;
           break;
         default:
           // Any other label, including the unnamed header of the hidden group, does nothing.
@@ -643,17 +641,17 @@ namespace Wizard
 
       // The Uid doubles as the expand/collapse flag and starts as "SHOW" in the XAML. Expanding
       // restores from naviRowHeights, so rows hidden by PopulateNavigator stay hidden.
-      if (naviGrids[action].Uid == "SHOW")
+      if (naviGrids[groupIndex].Uid == "SHOW")
       {
-        for (var j = 1; j <= naviRowHeights[action, 0]; j++)
-          naviGrids[action].RowDefinitions[j].Height = new GridLength(0);
-        naviGrids[action].Uid = "HIDE";
+        for (var j = 1; j <= naviRowHeights[groupIndex, 0]; j++)
+          naviGrids[groupIndex].RowDefinitions[j].Height = new GridLength(0);
+        naviGrids[groupIndex].Uid = "HIDE";
       }
       else
       {
-        for (var j = 1; j <= naviRowHeights[action, 0]; j++)
-          naviGrids[action].RowDefinitions[j].Height = new GridLength(naviRowHeights[action, j]);
-        naviGrids[action].Uid = "SHOW";
+        for (var j = 1; j <= naviRowHeights[groupIndex, 0]; j++)
+          naviGrids[groupIndex].RowDefinitions[j].Height = new GridLength(naviRowHeights[groupIndex, j]);
+        naviGrids[groupIndex].Uid = "SHOW";
       }
     }
 
@@ -727,28 +725,28 @@ namespace Wizard
       // Stores the edits on the open page before validation reads data.
       NavigatorMain.SaveCurrentPage();
       var plcError = false;
-      var doubleConditionalError = false;
+      var spindleError = false;
       // Set on every click, even if validation fails or the user says No, so closing afterwards
       // always writes the client lock.
       settingsChanged = true;
       if (!IsServo)
       {
-        doubleConditionalError = data.SpindleSetup.CheckEncoderandRPMSensorareSeleceted();
+        spindleError = data.SpindleSetup.CheckEncoderandRPMSensorareSeleceted();
         plcError = plc.HasErrors || !CheckProbeConfigurationValid();
       }
-      if (!plcError && IsSkinningActive == true && doubleConditionalError == false)
+      if (!plcError && IsSkinningActive == true && spindleError == false)
       {
         if (MessageUtils.ShowQuestionMessage(Messages.AskSave, MessageBoxButton.YesNo) == MessageBoxResult.Yes) // ask to save
         {
-          Saving saveingMessage = new Saving();
-          FrameMain.Navigate(saveingMessage);
+          Saving savingPage = new Saving();
+          FrameMain.Navigate(savingPage);
           // An empty Background-priority call lets the Saving page render before the worker
           // starts.
           Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(delegate { }));
 
           SavingBackgroundWorker = new BackgroundWorker();
           SavingBackgroundWorker.WorkerReportsProgress = true;
-          SavingBackgroundWorker.ProgressChanged += (o, j) => { saveingMessage.progressBar.Value = j.ProgressPercentage; };
+          SavingBackgroundWorker.ProgressChanged += (o, j) => { savingPage.progressBar.Value = j.ProgressPercentage; };
           SavingBackgroundWorker.DoWork += new DoWorkEventHandler(SavingBackgroundWorker_DoWork);
           SavingBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(SavingBackgroundWork_RunWorkerCompleted);
           SavingBackgroundWorker.RunWorkerAsync();
@@ -773,10 +771,10 @@ namespace Wizard
       {
         data.SaveToCncSoftware(plc.Configuration);
       }
-      catch (NullReferenceException nulllreferenceException)
+      catch (NullReferenceException nullReferenceException)
       {
         mainWindow.SavingFailed = true;
-        new WizardException(Messages.FailedtoSave, nulllreferenceException);
+        new WizardException(Messages.FailedtoSave, nullReferenceException);
       }
 
       if (!IsServo)
@@ -827,14 +825,14 @@ namespace Wizard
             plc.Save();
             if (IsAcornSix || IsHickory)
             {
-              AcornSixRestartDialog cncEngine;
+              AcornSixRestartDialog restartDialog;
               if (IsAcornSix)
-                cncEngine = new AcornSixRestartDialog("AcornSix");
+                restartDialog = new AcornSixRestartDialog("AcornSix");
               else
-                cncEngine = new AcornSixRestartDialog("Hickory and connected drives");
-              cncEngine.SetStartingPosition(700, 300);
-              cncEngine.ShowDialog();
-              if (cncEngine.Result)
+                restartDialog = new AcornSixRestartDialog("Hickory and connected drives");
+              restartDialog.SetStartingPosition(700, 300);
+              restartDialog.ShowDialog();
+              if (restartDialog.Result)
               {
                 GeneralUtils.WaitForSoftwareToClose(cncSoftwareName);
                 GeneralUtils.LaunchSoftware(rootPath, cncSoftwareName);
@@ -867,11 +865,11 @@ namespace Wizard
 
           skin.system.ExitSoftware();
           plc.Save();
-          AcornSixRestartDialog cncEngine = new AcornSixRestartDialog("AcornSix");
+          AcornSixRestartDialog restartDialog = new AcornSixRestartDialog("AcornSix");
 
-          cncEngine.SetStartingPosition(700, 300);
-          cncEngine.ShowDialog();
-          if (cncEngine.Result)
+          restartDialog.SetStartingPosition(700, 300);
+          restartDialog.ShowDialog();
+          if (restartDialog.Result)
           {
             GeneralUtils.WaitForSoftwareToClose(cncSoftwareName);
             GeneralUtils.LaunchSoftware(rootPath, cncSoftwareName);
@@ -883,8 +881,7 @@ namespace Wizard
           MessageUtils.ShowInfoMessage(Messages.SaveComplete, MessageBoxButton.OK);
         }
       }
-      var welcomePage = new Welcome();
-      FrameMain.Navigate(welcomePage);
+      FrameMain.Navigate(new Welcome());
     }
 
     private void UnboldAfterHover(object sender, MouseEventArgs e) // unbold after mouse leaves
@@ -943,11 +940,11 @@ namespace Wizard
       var printDlg = new PrintDialog();
       if (printDlg.ShowDialog().Value)
       {
-        var presenter = new Printer(data);
+        var printer = new Printer(data);
         // The document is built asynchronously and must finish before it is taken for printing.
-        await presenter.Print(data);
-        var idocument = presenter.GetFlowDocument();
-        printDlg.PrintDocument(idocument.DocumentPaginator, "Wizard Pages");
+        await printer.Print(data);
+        var document = printer.GetFlowDocument();
+        printDlg.PrintDocument(document.DocumentPaginator, "Wizard Pages");
       }
     }
 
@@ -978,9 +975,9 @@ namespace Wizard
         if (update.IsCustom)
         {
           data.Probing.ProbeProtection = true;
-          Date date1 = Date.Parse("2-11-2020");   //after this date, assume custom restore
-          Date date2 = Date.Parse("1-01-0001");   // for old versions without a date string
-          if (data.Plc.Configuration.date_old < date1 || data.Plc.Configuration.date_new == date2) //a custom restore of this PLC file is only trusted if its date is in range
+          DateTime customRestoreDate = DateTime.Parse("2-11-2020");   //after this date, assume custom restore
+          DateTime noDate = DateTime.Parse("1-01-0001");   // for old versions without a date string
+          if (data.Plc.Configuration.controlDate < customRestoreDate || data.Plc.Configuration.shippedDate == noDate) //a custom restore of this PLC file is only trusted if its date is in range
           {
             wizardSettings.CustomPLC = true;
             // The VCP is reloaded so it reflects the custom mode just set.
@@ -1033,8 +1030,6 @@ string name //the string name for the Label we are looking for
 
     public void AutoScrollMenuHorizontally(double currentXValue)
     {
-      var verticalSlider = FrameMainScrollViewer;
-
       double autoScrollOffset = 50; //if our horizontal mouse position is within n px of the edge we will scroll horizontally
       var topOfTheScrollableRegion = FrameMainScrollViewer.PointToScreen(new Point(0, 0));
       var topLeftOfWizardScreen = mainWindow.PointToScreen(new Point(0, 0));
@@ -1042,16 +1037,16 @@ string name //the string name for the Label we are looking for
       double relativeXLowerScreenEdge =
         topOfTheScrollableRegion.X -
         topLeftOfWizardScreen.X;
-      double relativeXUpperScreenEdge = relativeXLowerScreenEdge + verticalSlider.ActualWidth;
+      double relativeXUpperScreenEdge = relativeXLowerScreenEdge + FrameMainScrollViewer.ActualWidth;
 
       // Within 50 px of either edge, each mouse move scrolls by 50/100 = 0.5 px.
       if (currentXValue <= relativeXLowerScreenEdge + autoScrollOffset)
       {
-        verticalSlider.ScrollToHorizontalOffset(verticalSlider.HorizontalOffset - (autoScrollOffset / 100));
+        FrameMainScrollViewer.ScrollToHorizontalOffset(FrameMainScrollViewer.HorizontalOffset - (autoScrollOffset / 100));
       }
       else if (currentXValue >= relativeXUpperScreenEdge - autoScrollOffset)
       {
-        verticalSlider.ScrollToHorizontalOffset(verticalSlider.HorizontalOffset + (autoScrollOffset / 100));
+        FrameMainScrollViewer.ScrollToHorizontalOffset(FrameMainScrollViewer.HorizontalOffset + (autoScrollOffset / 100));
       }
     }
 
@@ -1100,7 +1095,7 @@ string name //the string name for the Label we are looking for
             // Does nothing when there is no Application, as during shutdown.
             if (Application.Current == null) return;
 
-            Application.Current.Dispatcher.Invoke(delegate { }, Threading.DispatcherPriority.Render);
+            Application.Current.Dispatcher.Invoke(delegate { }, DispatcherPriority.Render);
         }
     }
 }

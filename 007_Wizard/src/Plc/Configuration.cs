@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
 using Wizard.Utility;
-using Date = System.DateTime;
 
 namespace Wizard.Plc
 {
@@ -20,12 +19,12 @@ namespace Wizard.Plc
     /// <summary>
     /// The date of the configuration the control has; 1-01-0001 when it carries none.
     /// </summary>
-    internal Date date_old;
+    internal DateTime controlDate;
 
     /// <summary>
     /// The date of the configuration this wizard ships.
     /// </summary>
-    internal Date date_new;
+    internal DateTime shippedDate;
 
     private Configuration latest;
 
@@ -52,8 +51,8 @@ namespace Wizard.Plc
       configuration.Items.Sort();
       configuration.written = controlHasFile ? configuration.ToXml() : null;
       configuration.latest = latest;
-      configuration.date_old = ParseDate(configuration.DateText);
-      configuration.date_new = ParseDate(latest.DateText);
+      configuration.controlDate = ParseDate(configuration.DateText);
+      configuration.shippedDate = ParseDate(latest.DateText);
       return configuration;
     }
 
@@ -92,7 +91,7 @@ namespace Wizard.Plc
         Items.AddRange(latest.Items);
         Items.Sort();
         DateText = latest.DateText;
-        date_old = date_new;
+        controlDate = shippedDate;
         MainWindow.mainWindow.UpdateNeeded = false;
         data.UpdateHomeLimitTable();
         return true;
@@ -112,9 +111,9 @@ namespace Wizard.Plc
       }
     }
 
-    private static Date ParseDate(string text)
+    private static DateTime ParseDate(string text)
     {
-      return Date.Parse(string.IsNullOrEmpty(text) ? "1-01-0001" : text);
+      return DateTime.Parse(string.IsNullOrEmpty(text) ? "1-01-0001" : text);
     }
 
     private string ToXml()

@@ -30,7 +30,7 @@ namespace Wizard.Plc
       try
       {
         Configuration = Configuration.Load(controlFile, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Plc", ShippedFileName));
-        MainWindow.mainWindow.UpdateNeeded = Configuration.date_old < Configuration.date_new;
+        MainWindow.mainWindow.UpdateNeeded = Configuration.controlDate < Configuration.shippedDate;
       }
       catch (Exception exception)
       {
