@@ -46,13 +46,13 @@ namespace Wizard.Pages.Views
         private bool isProgrammaticChange = false;
 
         /// <summary>
-        /// parmVisibility drives every parameter label. acornSixParmVisibility hides the axis 5 and
+        /// parmVisibility drives every parameter label. acornParmVisibility hides the axis 5 and
         /// auto-square labels on IsAcorn, and hickoryParmVisibility hides the hardware pairing
         /// label on IsHickory.
         /// </summary>
         private readonly ParmVisibility parmVisibility = new ParmVisibility();
 
-        private readonly ParmVisibility acornSixParmVisibility = new ParmVisibility();
+        private readonly ParmVisibility acornParmVisibility = new ParmVisibility();
 
         private readonly ParmVisibility hickoryParmVisibility = new ParmVisibility();
 
@@ -88,7 +88,7 @@ namespace Wizard.Pages.Views
             InitializeComponent();
 
             // Bindings come first, so the visibility sources already feed the labels when
-            // LoadAcorn6 and the IsHickory block below set MillVisibility.
+            // SetupForMachineType and the IsHickory block below set MillVisibility.
             SetBindings();
 
             // The combo boxes need their ItemsSource before Load sets SelectedValue and
@@ -96,7 +96,7 @@ namespace Wizard.Pages.Views
             SetupComboBoxes();
             SetEventHandlers();
 
-            LoadAcorn6();
+            SetupForMachineType();
 
             Load(data);
             // Must follow Load, which assigns this.data.
@@ -104,7 +104,7 @@ namespace Wizard.Pages.Views
 
             // Any selected HomeLimit input forces "ignore limit switches during homing" off and
             // locks it, overriding the saved setting Load just applied.
-            var selectedHomeLimits = MainWindow.plc.Definitions.Selected.Where(defintion => defintion.Function is Wizard.Plc.Function.HomeLimit).Count();
+            var selectedHomeLimits = MainWindow.plc.Definitions.Selected.Where(definition => definition.Function is Wizard.Plc.Function.HomeLimit).Count();
 
             if (selectedHomeLimits > 0)
             {
@@ -203,22 +203,19 @@ namespace Wizard.Pages.Views
             {
                 for (int i = 0; i < GridHomeDir.Children.Count; i++)
                 {
-                    UIElement j = GridHomeDir.Children[i];
-                    GeneralUtils.CollapseGridRow(GridHomeDir, j);
+                    GeneralUtils.CollapseGridRow(GridHomeDir, GridHomeDir.Children[i]);
                 }
 
                 for (int i = 0; i < GridHomeSeq.Children.Count; i++)
                 {
-                    UIElement j = GridHomeSeq.Children[i];
-                    GeneralUtils.CollapseGridRow(GridHomeSeq, j);
+                    GeneralUtils.CollapseGridRow(GridHomeSeq, GridHomeSeq.Children[i]);
                 }
 
                 if (MainWindow.wizardSettings.HomingFileType == HomeFileType.ClearPathHardStop || MainWindow.wizardSettings.HomingFileType == HomeFileType.AbsoluteEncoder)
                 {
                     for (int i = 0; i < homingGrid.Children.Count; i++)
                     {
-                        UIElement j = homingGrid.Children[i];
-                        GeneralUtils.CollapseGridRow(homingGrid, j);
+                        GeneralUtils.CollapseGridRow(homingGrid, homingGrid.Children[i]);
                     }
                 }
 
@@ -236,8 +233,8 @@ namespace Wizard.Pages.Views
             if (MainWindow.mainWindow.IsAcorn)
             {
 
-                // LoadAcorn6 hides axis 5 pairing on IsAcorn, but Save still packs a loaded axis 5
-                // pairing, so only axis 4's bits 0–1 tell whether axis 4 is a slave.
+                // SetupForMachineType hides axis 5 pairing on IsAcorn, but Save still packs a loaded
+                // axis 5 pairing, so only axis 4's bits 0–1 tell whether axis 4 is a slave.
                 isFourthAxisEnabled = ((data.AxisHoming.SlaveAxisPairingValue & 3) == 0) ? true : false;
             }
             else
@@ -430,7 +427,7 @@ namespace Wizard.Pages.Views
                 data.AxisHoming.NoHomeUsed = true;
             }
 
-            int slaveAxisTemp;
+            int slaveAxisPairingValue;
 
             // Pairs data.Axis4 and Axis5 with their masters' Axis objects for the current
             // selections.
@@ -443,7 +440,7 @@ namespace Wizard.Pages.Views
             data.AxisHoming.Is4thAxisPairingEnabled = axis4SlaveBox.SelectedIndex != 0;
             data.AxisHoming.Is5thAxisPairingEnabled = axis5SlaveBox.SelectedIndex != 0;
 
-            slaveAxisTemp = 0;
+            slaveAxisPairingValue = 0;
 
             // Packs both software pairings into SlaveAxisPairingValue, using the bit positions
             // passed to ModifyBit. Axis 4's master axis number goes into bits 0–1 in binary, so 3
@@ -454,16 +451,16 @@ namespace Wizard.Pages.Views
             switch (axis4SlaveBox.SelectedIndex)
             {
                 case 1:
-                    slaveAxisTemp = GeneralUtils.ModifyBit(slaveAxisTemp, 0, true);
+                    slaveAxisPairingValue = GeneralUtils.ModifyBit(slaveAxisPairingValue, 0, true);
                     data.AxisHoming.FourthAxisPairedTo = 1;
                     break;
                 case 2:
-                    slaveAxisTemp = GeneralUtils.ModifyBit(slaveAxisTemp, 1, true);
+                    slaveAxisPairingValue = GeneralUtils.ModifyBit(slaveAxisPairingValue, 1, true);
                     data.AxisHoming.FourthAxisPairedTo = 2;
                     break;
                 case 3:
-                    slaveAxisTemp = GeneralUtils.ModifyBit(slaveAxisTemp, 0, true);
-                    slaveAxisTemp = GeneralUtils.ModifyBit(slaveAxisTemp, 1, true);
+                    slaveAxisPairingValue = GeneralUtils.ModifyBit(slaveAxisPairingValue, 0, true);
+                    slaveAxisPairingValue = GeneralUtils.ModifyBit(slaveAxisPairingValue, 1, true);
                     data.AxisHoming.FourthAxisPairedTo = 3;
                     break;
                 default:
@@ -471,25 +468,25 @@ namespace Wizard.Pages.Views
                     break;
             }
 
-            // Works on the same slaveAxisTemp as the axis 4 switch, so the axis 5 bits are added
+            // Works on the same slaveAxisPairingValue as the axis 4 switch, so the axis 5 bits are added
             // to the axis 4 bits rather than replacing them.
             switch (axis5SlaveBox.SelectedIndex)
             {
                 case 1:
-                    slaveAxisTemp = GeneralUtils.ModifyBit(slaveAxisTemp, 4, true);
+                    slaveAxisPairingValue = GeneralUtils.ModifyBit(slaveAxisPairingValue, 4, true);
                     data.AxisHoming.FifthAxisPairedTo = 1;
                     break;
                 case 2:
-                    slaveAxisTemp = GeneralUtils.ModifyBit(slaveAxisTemp, 5, true);
+                    slaveAxisPairingValue = GeneralUtils.ModifyBit(slaveAxisPairingValue, 5, true);
                     data.AxisHoming.FifthAxisPairedTo = 2;
                     break;
                 case 3:
-                    slaveAxisTemp = GeneralUtils.ModifyBit(slaveAxisTemp, 4, true);
-                    slaveAxisTemp = GeneralUtils.ModifyBit(slaveAxisTemp, 5, true);
+                    slaveAxisPairingValue = GeneralUtils.ModifyBit(slaveAxisPairingValue, 4, true);
+                    slaveAxisPairingValue = GeneralUtils.ModifyBit(slaveAxisPairingValue, 5, true);
                     data.AxisHoming.FifthAxisPairedTo = 3;
                     break;
                 case 4:
-                    slaveAxisTemp = GeneralUtils.ModifyBit(slaveAxisTemp, 6, true);
+                    slaveAxisPairingValue = GeneralUtils.ModifyBit(slaveAxisPairingValue, 6, true);
                     data.AxisHoming.FifthAxisPairedTo = 4;
                     break;
                 default:
@@ -497,7 +494,7 @@ namespace Wizard.Pages.Views
                     break;
             }
 
-            data.AxisHoming.SlaveAxisPairingValue = slaveAxisTemp;
+            data.AxisHoming.SlaveAxisPairingValue = slaveAxisPairingValue;
 
             if (ComboBoxAxis4SlaveReverse.IsChecked.Value)
             {
@@ -781,14 +778,12 @@ namespace Wizard.Pages.Views
 
             for (int i = 0; i < GridHomeDir.Children.Count; i++)
             {
-                UIElement j = GridHomeDir.Children[i];
-                GeneralUtils.UnCollapseGridRow(GridHomeDir, j, GridLength.Auto);
+                GeneralUtils.UnCollapseGridRow(GridHomeDir, GridHomeDir.Children[i], GridLength.Auto);
             }
 
             for (int i = 0; i < GridHomeSeq.Children.Count; i++)
             {
-                UIElement j = GridHomeSeq.Children[i];
-                GeneralUtils.UnCollapseGridRow(GridHomeSeq, j, GridLength.Auto);
+                GeneralUtils.UnCollapseGridRow(GridHomeSeq, GridHomeSeq.Children[i], GridLength.Auto);
             }
         }
 
@@ -810,14 +805,12 @@ namespace Wizard.Pages.Views
 
             for (int i = 0; i < GridHomeDir.Children.Count; i++)
             {
-                UIElement j = GridHomeDir.Children[i];
-                GeneralUtils.UnCollapseGridRow(GridHomeDir, j, GridLength.Auto);
+                GeneralUtils.UnCollapseGridRow(GridHomeDir, GridHomeDir.Children[i], GridLength.Auto);
             }
 
             for (int i = 0; i < GridHomeSeq.Children.Count; i++)
             {
-                UIElement j = GridHomeSeq.Children[i];
-                GeneralUtils.UnCollapseGridRow(GridHomeSeq, j, GridLength.Auto);
+                GeneralUtils.UnCollapseGridRow(GridHomeSeq, GridHomeSeq.Children[i], GridLength.Auto);
             }
         }
 
@@ -836,14 +829,12 @@ namespace Wizard.Pages.Views
 
             for (int i = 0; i < GridHomeDir.Children.Count; i++)
             {
-                UIElement j = GridHomeDir.Children[i];
-                GeneralUtils.CollapseGridRow(GridHomeDir, j);
+                GeneralUtils.CollapseGridRow(GridHomeDir, GridHomeDir.Children[i]);
             }
 
             for (int i = 0; i < GridHomeSeq.Children.Count; i++)
             {
-                UIElement j = GridHomeSeq.Children[i];
-                GeneralUtils.CollapseGridRow(GridHomeSeq, j);
+                GeneralUtils.CollapseGridRow(GridHomeSeq, GridHomeSeq.Children[i]);
             }
         }
 
@@ -860,20 +851,17 @@ namespace Wizard.Pages.Views
 
             for (int i = 0; i < GridHomeDir.Children.Count; i++)
             {
-                UIElement j = GridHomeDir.Children[i];
-                GeneralUtils.CollapseGridRow(GridHomeDir, j);
+                GeneralUtils.CollapseGridRow(GridHomeDir, GridHomeDir.Children[i]);
             }
 
             for (int i = 0; i < GridHomeSeq.Children.Count; i++)
             {
-                UIElement j = GridHomeSeq.Children[i];
-                GeneralUtils.CollapseGridRow(GridHomeSeq, j);
+                GeneralUtils.CollapseGridRow(GridHomeSeq, GridHomeSeq.Children[i]);
             }
 
             for (int i = 0; i < homingGrid.Children.Count; i++)
             {
-                UIElement j = homingGrid.Children[i];
-                GeneralUtils.CollapseGridRow(homingGrid, j);
+                GeneralUtils.CollapseGridRow(homingGrid, homingGrid.Children[i]);
             }
         }
 
@@ -885,8 +873,7 @@ namespace Wizard.Pages.Views
         {
             for (int i = 0; i < homingGrid.Children.Count; i++)
             {
-                UIElement j = homingGrid.Children[i];
-                GeneralUtils.UnCollapseGridRow(homingGrid, j, GridLength.Auto);
+                GeneralUtils.UnCollapseGridRow(homingGrid, homingGrid.Children[i], GridLength.Auto);
             }
         }
 
@@ -899,14 +886,12 @@ namespace Wizard.Pages.Views
             ConfigHomingPage(true);
             for (int i = 0; i < GridHomeDir.Children.Count; i++)
             {
-                UIElement j = GridHomeDir.Children[i];
-                GeneralUtils.CollapseGridRow(GridHomeDir, j);
+                GeneralUtils.CollapseGridRow(GridHomeDir, GridHomeDir.Children[i]);
             }
 
             for (int i = 0; i < GridHomeSeq.Children.Count; i++)
             {
-                UIElement j = GridHomeSeq.Children[i];
-                GeneralUtils.CollapseGridRow(GridHomeSeq, j);
+                GeneralUtils.CollapseGridRow(GridHomeSeq, GridHomeSeq.Children[i]);
             }
         }
 
@@ -927,14 +912,12 @@ namespace Wizard.Pages.Views
 
             for (int i = 0; i < GridHomeDir.Children.Count; i++)
             {
-                UIElement j = GridHomeDir.Children[i];
-                GeneralUtils.UnCollapseGridRow(GridHomeDir, j, GridLength.Auto);
+                GeneralUtils.UnCollapseGridRow(GridHomeDir, GridHomeDir.Children[i], GridLength.Auto);
             }
 
             for (int i = 0; i < GridHomeSeq.Children.Count; i++)
             {
-                UIElement j = GridHomeSeq.Children[i];
-                GeneralUtils.UnCollapseGridRow(GridHomeSeq, j, GridLength.Auto);
+                GeneralUtils.UnCollapseGridRow(GridHomeSeq, GridHomeSeq.Children[i], GridLength.Auto);
             }
         }
 
@@ -994,7 +977,7 @@ namespace Wizard.Pages.Views
         {
             try
             {
-                Process p = Process.Start(parkMacroLocation);
+                Process.Start(parkMacroLocation);
             }
             catch (Exception ex)
             {
@@ -1030,9 +1013,9 @@ namespace Wizard.Pages.Views
             {
                 // List.Find returns null when no axis has that number, and that null is passed to
                 // PairWithAxis.
-                Axis axisMirror = data.Axes.Find(x => x.AxisNumber == axis);
+                Axis master = data.Axes.Find(x => x.AxisNumber == axis);
 
-                data.Axis4.PairWithAxis(axisMirror);
+                data.Axis4.PairWithAxis(master);
             }
         }
         /// <summary>
@@ -1064,9 +1047,9 @@ namespace Wizard.Pages.Views
 
             if (axis != 0)
             {
-                Axis axisMirror = data.Axes.Find(x => x.AxisNumber == axis);
+                Axis master = data.Axes.Find(x => x.AxisNumber == axis);
 
-                data.Axis5.PairWithAxis(axisMirror);
+                data.Axis5.PairWithAxis(master);
             }
         }
 
@@ -1282,14 +1265,12 @@ namespace Wizard.Pages.Views
 
                 for (int i = 0; i < GridHomeDir.Children.Count; i++)
                 {
-                    UIElement j = GridHomeDir.Children[i];
-                    GeneralUtils.CollapseGridRow(GridHomeDir, j);
+                    GeneralUtils.CollapseGridRow(GridHomeDir, GridHomeDir.Children[i]);
                 }
 
                 for (int i = 0; i < GridHomeSeq.Children.Count; i++)
                 {
-                    UIElement j = GridHomeSeq.Children[i];
-                    GeneralUtils.CollapseGridRow(GridHomeSeq, j);
+                    GeneralUtils.CollapseGridRow(GridHomeSeq, GridHomeSeq.Children[i]);
                 }
 
                 // Simple returns after hiding the rows. For the other methods, row visibility is
@@ -1323,7 +1304,7 @@ namespace Wizard.Pages.Views
         /// pairing; other types drop the limit-switch box. IsHickory hides the ClearPath radio; the
         /// rest hide absolute encoder and reference mark homing.
         /// </summary>
-        private void LoadAcorn6()
+        private void SetupForMachineType()
         {
 
 
@@ -1347,12 +1328,12 @@ namespace Wizard.Pages.Views
                 ComboBoxAxis5SlaveReverse.Visibility = Visibility.Collapsed;
                 AxisToAutoSquareText.Visibility = Visibility.Collapsed;
                 AxisToAutoSquareComboBox.Visibility = Visibility.Collapsed;
-                acornSixParmVisibility.MillVisibility = System.Windows.Visibility.Collapsed;
+                acornParmVisibility.MillVisibility = System.Windows.Visibility.Collapsed;
                 axis4SlaveParmValue.Text = "(P507,\nP967)";
             }
             else
             {
-                acornSixParmVisibility.MillVisibility = System.Windows.Visibility.Visible;
+                acornParmVisibility.MillVisibility = System.Windows.Visibility.Visible;
                 axis4SlaveParmValue.Text = "(P064)";
                 limitSwitchGrid.Visibility = Visibility.Collapsed;
             }
@@ -1381,22 +1362,22 @@ namespace Wizard.Pages.Views
         public void Refresh()
         {
             parmVisibility.ParameterVisibility = MainWindow.mainWindow.ParametersVisible;
-            acornSixParmVisibility.ParameterVisibility = MainWindow.mainWindow.ParametersVisible;
+            acornParmVisibility.ParameterVisibility = MainWindow.mainWindow.ParametersVisible;
             hickoryParmVisibility.ParameterVisibility = MainWindow.mainWindow.ParametersVisible;
         }
 
         private void SetBindings()
         {
             parmVisibility.ParameterVisibility = MainWindow.mainWindow.ParametersVisible;
-            acornSixParmVisibility.ParameterVisibility = MainWindow.mainWindow.ParametersVisible;
+            acornParmVisibility.ParameterVisibility = MainWindow.mainWindow.ParametersVisible;
             hickoryParmVisibility.ParameterVisibility = MainWindow.mainWindow.ParametersVisible;
 
             Binding parmBinding = new Binding("ParameterVisibility");
-            Binding acornSixParmBinding = new Binding("MillParmVisibility");
+            Binding acornParmBinding = new Binding("MillParmVisibility");
             Binding hickoryParmBinding = new Binding("MillParmVisibility");
 
             parmBinding.Source = parmVisibility;
-            acornSixParmBinding.Source = acornSixParmVisibility;
+            acornParmBinding.Source = acornParmVisibility;
             hickoryParmBinding.Source = hickoryParmVisibility;
 
             homingTypeParmValue.SetBinding(TextBlock.VisibilityProperty, parmBinding);
@@ -1408,9 +1389,9 @@ namespace Wizard.Pages.Views
             slaveAxisAlignmentParmValue.SetBinding(TextBlock.VisibilityProperty, parmBinding);
             footnoteParmValue.SetBinding(TextBlock.VisibilityProperty, parmBinding);
             hardwarePairedParmValue.SetBinding(TextBlock.VisibilityProperty, hickoryParmBinding);
-            axisToAutoSquareParmValue.SetBinding(TextBlock.VisibilityProperty, acornSixParmBinding);
-            axis5SlaveParmValue.SetBinding(TextBlock.VisibilityProperty, acornSixParmBinding);
-            axis5SlaveReverseParmValue.SetBinding(TextBlock.VisibilityProperty, acornSixParmBinding);
+            axisToAutoSquareParmValue.SetBinding(TextBlock.VisibilityProperty, acornParmBinding);
+            axis5SlaveParmValue.SetBinding(TextBlock.VisibilityProperty, acornParmBinding);
+            axis5SlaveReverseParmValue.SetBinding(TextBlock.VisibilityProperty, acornParmBinding);
         }
 
         /// <summary>
@@ -1631,24 +1612,24 @@ namespace Wizard.Pages.Views
 
         public void UpdatePairingSlaveAndMasterInputLocations()
         {
-            int selectedAxis;
+            int masterAxis;
             // Ticked means the auto-squared slave is axis 4. Its master is then the axis chosen in
             // axis4SlaveBox, and the slave pin is looked up on axis 4. Unticked means axis 5 and
             // axis5SlaveBox. The slave box handlers keep this tick in line with which slave is
             // set.
-            bool isSelectedAxis5 = AxisToAutoSquareComboBox.IsChecked ?? false;
+            bool isAxis4Squared = AxisToAutoSquareComboBox.IsChecked ?? false;
 
-            if (isSelectedAxis5)
+            if (isAxis4Squared)
             {
-                selectedAxis = axis4SlaveBox.SelectedIndex;
+                masterAxis = axis4SlaveBox.SelectedIndex;
             }
             else
             {
-                selectedAxis = axis5SlaveBox.SelectedIndex;
+                masterAxis = axis5SlaveBox.SelectedIndex;
             }
             // Only the slave that matches the tick is looked at, together with the hardware box;
             // if both are at index 0 the pin boxes are emptied.
-            if (selectedAxis == 0 && hardwarePairedComboBox.SelectedIndex == 0)
+            if (masterAxis == 0 && hardwarePairedComboBox.SelectedIndex == 0)
             {
                 TextBoxMasterAxisHomeSwitchInput.Text = "";
                 TextBoxSlaveAxisHomeSwitchInput.Text = "";
@@ -1657,22 +1638,22 @@ namespace Wizard.Pages.Views
             else
             {
                 int homeDirection = -1;
-                int pairedAxisNumber = 0; // both of these can be zero
-                int pairedAxisHomeDirectionOtherAxis = 0; // both of these can be zero
-                int hardwarePairedAxis = 0;
+                int masterInput = 0; // both of these can be zero
+                int slaveInput = 0; // both of these can be zero
+                int relayOutput = 0;
                 bool isAutoSquareRelaySelected = MainWindow.plc.Definitions.IsSelected(DefinitionTypes.AutoSquareRelay);
 
                 // Hardware pairing takes over, and the master becomes the axis picked in
                 // hardwarePairedComboBox (1–4).
                 if (hardwarePairedComboBox.SelectedIndex != 0)
                 {
-                    selectedAxis = hardwarePairedComboBox.SelectedIndex;
+                    masterAxis = hardwarePairedComboBox.SelectedIndex;
                 }
 
                 // homeDirection is an index into homingDirectionComboBoxItems, and it is compared
-                // with (int)Boundary.Direction below. It stays -1 if selectedAxis is outside 1–6,
+                // with (int)Boundary.Direction below. It stays -1 if masterAxis is outside 1–6,
                 // and then no Limit input can match.
-                switch (selectedAxis)
+                switch (masterAxis)
                 {
                     case 1:
                         homeDirection = ComboBoxAxis1HomeDirection.SelectedIndex;
@@ -1698,118 +1679,118 @@ namespace Wizard.Pages.Views
                 // input beats a HomeLimit input, which beats a Limit input, and within one list
                 // the last match wins. Limit inputs must also match the master's home direction;
                 // HomeLimit and Home inputs match on axis alone.
-                List<Wizard.Plc.Definition> listOfAxisLimits = MainWindow.data.Plc.Definitions.All.FindAll(x => x.Function is Wizard.Plc.Function.Limit && x.IsSelected);
+                List<Wizard.Plc.Definition> limits = MainWindow.data.Plc.Definitions.All.FindAll(x => x.Function is Wizard.Plc.Function.Limit && x.IsSelected);
 
-                List<Wizard.Plc.Definition> listOfAxisOnlyHomeLimits = MainWindow.data.Plc.Definitions.All.FindAll(x => x.Function is Wizard.Plc.Function.HomeLimit && x.IsSelected);
+                List<Wizard.Plc.Definition> homeLimits = MainWindow.data.Plc.Definitions.All.FindAll(x => x.Function is Wizard.Plc.Function.HomeLimit && x.IsSelected);
 
-                List<Wizard.Plc.Definition> listOfAxisHomeOnlyLimits = MainWindow.data.Plc.Definitions.All.FindAll(x => x.Function is Wizard.Plc.Function.Home && x.IsSelected);
+                List<Wizard.Plc.Definition> homes = MainWindow.data.Plc.Definitions.All.FindAll(x => x.Function is Wizard.Plc.Function.Home && x.IsSelected);
 
-                foreach (Wizard.Plc.Definition IOfunction in listOfAxisLimits)
+                foreach (Wizard.Plc.Definition definition in limits)
                 {
-                    Wizard.Plc.Function.Boundary fetchHomeDirection = IOfunction.Function as Wizard.Plc.Function.Boundary;
-                    int fetched_axisAndDirection = (int)fetchHomeDirection.Direction;
-                    int fetch_axis = fetchHomeDirection.Axis;
+                    Wizard.Plc.Function.Boundary boundary = definition.Function as Wizard.Plc.Function.Boundary;
+                    int direction = (int)boundary.Direction;
+                    int axis = boundary.Axis;
 
-                    if ((fetch_axis == selectedAxis) && (fetched_axisAndDirection == homeDirection))
+                    if ((axis == masterAxis) && (direction == homeDirection))
                     {
-                        pairedAxisNumber = IOfunction.IONumber;
+                        masterInput = definition.IONumber;
                     }
 
-                    if ((isSelectedAxis5 == true) && (fetch_axis == 4) && (fetched_axisAndDirection == homeDirection))
+                    if ((isAxis4Squared == true) && (axis == 4) && (direction == homeDirection))
                     {
-                        pairedAxisHomeDirectionOtherAxis = IOfunction.IONumber;
+                        slaveInput = definition.IONumber;
                     }
 
-                    if ((isSelectedAxis5 == false) && (fetch_axis == 5) && (fetched_axisAndDirection == homeDirection))
+                    if ((isAxis4Squared == false) && (axis == 5) && (direction == homeDirection))
                     {
-                        pairedAxisHomeDirectionOtherAxis = IOfunction.IONumber;
+                        slaveInput = definition.IONumber;
                     }
                 }
-                foreach (Wizard.Plc.Definition IOfunction in listOfAxisOnlyHomeLimits)
+                foreach (Wizard.Plc.Definition definition in homeLimits)
                 {
-                    Wizard.Plc.Function.Boundary fetchAxisOnlyHomeLimit = IOfunction.Function as Wizard.Plc.Function.Boundary;
+                    Wizard.Plc.Function.Boundary boundary = definition.Function as Wizard.Plc.Function.Boundary;
 
 
-                    if (fetchAxisOnlyHomeLimit.Axis == selectedAxis)
+                    if (boundary.Axis == masterAxis)
                     {
-                        pairedAxisNumber = IOfunction.IONumber;
+                        masterInput = definition.IONumber;
                     }
 
-                    if ((isSelectedAxis5 == true) && (fetchAxisOnlyHomeLimit.Axis == 4))
+                    if ((isAxis4Squared == true) && (boundary.Axis == 4))
                     {
-                        pairedAxisHomeDirectionOtherAxis = IOfunction.IONumber;
+                        slaveInput = definition.IONumber;
                     }
 
-                    if ((isSelectedAxis5 == false) && (fetchAxisOnlyHomeLimit.Axis == 5))
+                    if ((isAxis4Squared == false) && (boundary.Axis == 5))
                     {
-                        pairedAxisHomeDirectionOtherAxis = IOfunction.IONumber;
+                        slaveInput = definition.IONumber;
                     }
                 }
 
-                foreach (Wizard.Plc.Definition IOfunction in listOfAxisHomeOnlyLimits)
+                foreach (Wizard.Plc.Definition definition in homes)
                 {
-                    Wizard.Plc.Function.Boundary fetchAxisHomeOnlyLimit = IOfunction.Function as Wizard.Plc.Function.Boundary;
+                    Wizard.Plc.Function.Boundary boundary = definition.Function as Wizard.Plc.Function.Boundary;
 
 
-                    if (fetchAxisHomeOnlyLimit.Axis == selectedAxis)
+                    if (boundary.Axis == masterAxis)
                     {
-                        pairedAxisNumber = IOfunction.IONumber;
+                        masterInput = definition.IONumber;
                     }
 
-                    if ((isSelectedAxis5 == true) && (fetchAxisHomeOnlyLimit.Axis == 4))
+                    if ((isAxis4Squared == true) && (boundary.Axis == 4))
                     {
-                        pairedAxisHomeDirectionOtherAxis = IOfunction.IONumber;
+                        slaveInput = definition.IONumber;
                     }
 
-                    if ((isSelectedAxis5 == false) && (fetchAxisHomeOnlyLimit.Axis == 5))
+                    if ((isAxis4Squared == false) && (boundary.Axis == 5))
                     {
-                        pairedAxisHomeDirectionOtherAxis = IOfunction.IONumber;
+                        slaveInput = definition.IONumber;
                     }
                 }
 
                 // A selected HomeAll input replaces whatever master input the passes above found.
                 if (MainWindow.plc.Definitions.IsSelected(DefinitionTypes.HomeAll))
                 {
-                    pairedAxisNumber = MainWindow.plc.Definitions.FindIONumber(DefinitionTypes.HomeAll);
+                    masterInput = MainWindow.plc.Definitions.FindIONumber(DefinitionTypes.HomeAll);
                 }
 
                 // A selected SlavedHomeInput likewise replaces the slave input.
                 if (MainWindow.plc.Definitions.IsSelected("SlavedHomeInput"))
                 {
-                    pairedAxisHomeDirectionOtherAxis = MainWindow.plc.Definitions.FindIONumber("SlavedHomeInput");
+                    slaveInput = MainWindow.plc.Definitions.FindIONumber("SlavedHomeInput");
                 }
 
 
                 // An input number of 0 stands for no input found, so the box is emptied.
-                if (pairedAxisNumber != 0)
+                if (masterInput != 0)
                 {
-                    SetTextBoxesForInput(MainWindow.plc.Definitions.GetInputDisplayName_NoBob(pairedAxisNumber), pairedAxisNumber, AxesPairingType.Master);
+                    SetTextBoxesForInput(MainWindow.plc.Definitions.GetInputDisplayName_NoBob(masterInput), masterInput, AxesPairingType.Master);
                 }
                 else
                 {
-                    SetTextBoxesForInput("", pairedAxisNumber, AxesPairingType.NoMaster);
+                    SetTextBoxesForInput("", masterInput, AxesPairingType.NoMaster);
                 }
 
                 // Stored even when 0, so a master with no input is kept as 0.
-                MainWindow.data.AxisHoming.MasterInput = pairedAxisNumber;
+                MainWindow.data.AxisHoming.MasterInput = masterInput;
 
-                if (pairedAxisHomeDirectionOtherAxis != 0)
+                if (slaveInput != 0)
                 {
-                    SetTextBoxesForInput(MainWindow.plc.Definitions.GetInputDisplayName_NoBob(pairedAxisHomeDirectionOtherAxis), pairedAxisHomeDirectionOtherAxis, AxesPairingType.Slave);
-                    MainWindow.data.AxisHoming.SlaveInput = pairedAxisHomeDirectionOtherAxis;
+                    SetTextBoxesForInput(MainWindow.plc.Definitions.GetInputDisplayName_NoBob(slaveInput), slaveInput, AxesPairingType.Slave);
+                    MainWindow.data.AxisHoming.SlaveInput = slaveInput;
                 }
                 else
                 {
-                    SetTextBoxesForInput("", pairedAxisHomeDirectionOtherAxis, AxesPairingType.NoSlave);
-                    MainWindow.data.AxisHoming.SlaveInput = pairedAxisHomeDirectionOtherAxis;
+                    SetTextBoxesForInput("", slaveInput, AxesPairingType.NoSlave);
+                    MainWindow.data.AxisHoming.SlaveInput = slaveInput;
                 }
 
                 // The relay output is filled whenever AutoSquareRelay is defined, whatever the
                 // pairing kind. UpdateAxesHoming clears it again for software pairing.
                 if (isAutoSquareRelaySelected)
                 {
-                    hardwarePairedAxis = MainWindow.plc.Definitions.FindIONumber(DefinitionTypes.AutoSquareRelay);
-                    SetTextBoxesForInput("AutoSquareRelayForHardPair", hardwarePairedAxis, AxesPairingType.Hardware);
+                    relayOutput = MainWindow.plc.Definitions.FindIONumber(DefinitionTypes.AutoSquareRelay);
+                    SetTextBoxesForInput("AutoSquareRelayForHardPair", relayOutput, AxesPairingType.Hardware);
                 }
                 else
                 {
@@ -1920,18 +1901,18 @@ namespace Wizard.Pages.Views
         /// Fills one pin box. The trailing "*" refers to the page footnote that inputs and outputs
         /// are set on the PLC page. Example: input 7 gives "(name), Input 7*".
         /// </summary>
-        public void SetTextBoxesForInput(string inputType, int inputNum, AxesPairingType masterOrSlave)
+        public void SetTextBoxesForInput(string inputName, int inputNum, AxesPairingType masterOrSlave)
         {
             switch (masterOrSlave)
             {
                 case AxesPairingType.Master:
-                    TextBoxMasterAxisHomeSwitchInput.Text = inputType + ", Input " + inputNum.ToString() + "*";
+                    TextBoxMasterAxisHomeSwitchInput.Text = inputName + ", Input " + inputNum.ToString() + "*";
                     break;
                 case AxesPairingType.Slave:
-                    TextBoxSlaveAxisHomeSwitchInput.Text = $"{inputType}, Input {inputNum}*";
+                    TextBoxSlaveAxisHomeSwitchInput.Text = $"{inputName}, Input {inputNum}*";
                     break;
                 case AxesPairingType.Hardware:
-                    TextBoxHardwareAxisHomeSwitchInput.Text = inputType + ", Output" + inputNum.ToString() + "*";
+                    TextBoxHardwareAxisHomeSwitchInput.Text = inputName + ", Output" + inputNum.ToString() + "*";
                     break;
                 case AxesPairingType.NoSlave:
                     TextBoxSlaveAxisHomeSwitchInput.Text = string.Empty;

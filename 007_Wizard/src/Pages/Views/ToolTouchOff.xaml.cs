@@ -68,8 +68,7 @@ namespace Wizard.Pages.Views
             using (var questionStream = Assembly.GetExecutingAssembly().
                 GetManifestResourceStream("Wizard.Resources.Images.more_info_question_mark.svg"))
             {
-                DrawingImage questionIcon = SvgReader.Load(questionStream);
-                moreInfoIcon.Source = questionIcon;
+                moreInfoIcon.Source = SvgReader.Load(questionStream);
             }
 
             Load(data);
