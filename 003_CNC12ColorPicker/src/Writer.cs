@@ -28,7 +28,7 @@ namespace CNC12ColorPicker
         private void WriteVCPBackgroundColor(CustomColorList colorList)
         {
             string filePath = @".\resources\vcp\skins\" + GetVCPSkinName() + ".vcp";
-            bool prependNode = true;
+            bool elementFound = true;
 
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.Load(filePath);
@@ -43,14 +43,13 @@ namespace CNC12ColorPicker
             else
             {
                 bgColorElem = xmlDoc.CreateElement("background");
-                // prependNode stays true when an existing element was found. Only a newly created
-                // element is prepended; an existing one is edited in place.
-                prependNode = false;
+                // Only a newly created element is prepended; an existing one is edited in place.
+                elementFound = false;
             }
 
-            bgColorElem.InnerText = '#' + colorList.Colors[72].HexCode;
+            bgColorElem.InnerText = '#' + colorList.Colors[(int)CustomColorList.ColorIndex.VCP_Background_Color].HexCode;
 
-            if (!prependNode)
+            if (!elementFound)
                 docNode.PrependChild(bgColorElem);
 
             xmlDoc.Save(filePath);
@@ -94,8 +93,8 @@ namespace CNC12ColorPicker
                 string[] words = Regex.Replace(line, @"\s+", " ").Replace("\">", "\" >").Split(' ');
                 bool nextWordsColor = false;
                 bool nextWordsBGColor = false;
-                string getColorTag = "";
-                string getBGColorTag = "";
+                string colorTag = "";
+                string bgColorTag = "";
 
                 foreach (string word in words)
                 {
@@ -106,22 +105,22 @@ namespace CNC12ColorPicker
                         // so the marker needs a quoted value with no spaces inside. Otherwise
                         // Substring throws, the loop ends before WriteAllLines, and the
                         // constructor's catch leaves the page unchanged.
-                        getColorTag = word.Substring(word.IndexOf('"') + 1, word.LastIndexOf('"') - word.IndexOf('"') - 1);
+                        colorTag = word.Substring(word.IndexOf('"') + 1, word.LastIndexOf('"') - word.IndexOf('"') - 1);
                         nextWordsColor = true;
                     }
                     if (word.Contains("bgColorTag"))
                     {
-                        getBGColorTag = word.Substring(word.IndexOf('"') + 1, word.LastIndexOf('"') - word.IndexOf('"') - 1);
+                        bgColorTag = word.Substring(word.IndexOf('"') + 1, word.LastIndexOf('"') - word.IndexOf('"') - 1);
                         nextWordsBGColor = true;
                     }
                     if (word.Contains("color") && !word.Contains("colorTag") && nextWordsColor)
                     {
-                        newWord = "color=\"#" + colorList.GetHexFromXML(getColorTag) + "\"";
+                        newWord = "color=\"#" + colorList.GetHexFromXML(colorTag) + "\"";
                         nextWordsColor = false;
                     }
                     if (word.Contains("BGCOLOR") && nextWordsBGColor)
                     {
-                        newWord = "BGCOLOR=\"#" + colorList.GetHexFromXML(getBGColorTag) + "\"";
+                        newWord = "BGCOLOR=\"#" + colorList.GetHexFromXML(bgColorTag) + "\"";
                         nextWordsBGColor = false;
                     }
 
