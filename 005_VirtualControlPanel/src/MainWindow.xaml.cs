@@ -111,10 +111,12 @@ namespace VirtualControlPanel
                         Set(element, attribute.Name, attribute.Value);
                 }
 
-                if (element is VcpButton skinButton)
-                    MouseEvents(skinButton);
-                if (element is VcpButton vcpButton && (vcpButton.UsesInput || vcpButton.UsesMemory))
-                    watchList.Add(new Plc.IOMBit { type = vcpButton.UsesInput ? Plc.BitType.Input : Plc.BitType.Memory, number = vcpButton.OutputNum, vcpButton = vcpButton });
+                if (element is VcpButton vcpButton)
+                {
+                    MouseEvents(vcpButton);
+                    if (vcpButton.UsesInput || vcpButton.UsesMemory)
+                        watchList.Add(new Plc.IOMBit { type = vcpButton.UsesInput ? Plc.BitType.Input : Plc.BitType.Memory, number = vcpButton.OutputNum, vcpButton = vcpButton });
+                }
                 if (element is VCPBorder vcpBorder)
                 {
                     vcpBorder.BorderMain.Background = vcpBorder.fill_color;
